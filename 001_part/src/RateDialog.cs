@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// No behaviour of its own yet.
+/// </summary>
+public class RateDialog : MonoBehaviour 
+{
+	void Start () 
+	{
+		
+	}
+	
+	void Update () 
+	{
+		
+	}
+}
