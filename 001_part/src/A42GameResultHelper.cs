@@ -272,7 +272,7 @@ public class A42GameResultHelper
 	}
 	
 	
-	public void AddOrSetTeam(int teamid, Color teamcolor, float initialvalue)	
+	public void AddOrSetTeam(int teamid, Color teamcolor, float initialvalue = 0f)	
 	{		
 		
 		TeamResult tr;

@@ -60,7 +60,7 @@ public abstract class PFGamePanelControl : MonoBehaviour
 		{
 		    return false;
 		}
-		return pfitem.NeedToPay;
+		return pfitem.GetNeedToPay();
 	}
 	
    public void LoadSelectedListElement(ASSingleSelectList l, string defaultid = "" ) {

@@ -35,6 +35,7 @@ public class RacePanelControl : PFGamePanelControl<RacePanelControl>
 	}
 	void OnDisable()
 	{
+		StoreSelectedListElement(TracksSelection);
 		PlayerPrefs.SetFloat(GetInternalGameName()+ "_"+GripSlider .gameObject.name, GripSlider.sliderValue );
 		PlayerPrefs.SetFloat(GetInternalGameName()+ "_"+SpeedSlider.gameObject.name, SpeedSlider.sliderValue);
 	}

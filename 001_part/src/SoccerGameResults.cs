@@ -42,7 +42,7 @@ public class SoccerGameResults : Singleton<SoccerGameResults>
 	public void SetFinalText( int id, string str , Color  c )
 	{
 	  FinalScoreTexts[id].gameObject.SetActive(true);
-	  FinalScoreTexts[id].renderer.material.color = c;
+	  FinalScoreTexts[id].GetComponent<Renderer>().material.color = c;
 	  FinalScoreTexts[id].text = str;
 	}
 	

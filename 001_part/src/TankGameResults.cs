@@ -41,7 +41,7 @@ public class TankGameResults : Singleton<TankGameResults>
 	public void SetPlaceText( int id, string str , Color  c )
 	{
 	  BigScores[id].gameObject.SetActive(true);
-	  BigScores[id].renderer.material.color = c;
+	  BigScores[id].GetComponent<Renderer>().material.color = c;
 	  BigScores[id].text = str;
 	}
 	

@@ -1,0 +1,10 @@
+// Stand-in for FarseerUnity's FSHelper (conversions between Unity vectors and FVector2).
+using Microsoft.Xna.Framework;
+using UnityEngine;
+
+public static class FSHelper
+{
+	public static FVector2 Vector3ToFVector2(this Vector3 v) { return new FVector2(v.x, v.y); }
+	public static FVector2 Vector2ToFVector2(Vector2 v) { return new FVector2(v.x, v.y); }
+	public static Vector3 FVector2ToVector3(FVector2 v) { return new Vector3(v.X, v.Y, 0f); }
+}
