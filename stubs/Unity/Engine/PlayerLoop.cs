@@ -67,6 +67,7 @@ namespace UnityEngine
 			Each("LateUpdate");
 			Each("OnGUI");
 			DestroyDue();
+			Input.EndFrame();
 			if (pendingLevel >= 0)
 				LoadPending();
 		}

@@ -10,7 +10,6 @@ namespace UnityEngine
 		static readonly List<Camera> all = new List<Camera>();
 
 		public float orthographicSize { get; set; } = 5f;
-		public float nearClipPlane { get; set; } = 0.3f;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public TransparencySortMode transparencySortMode { get; set; }
 
@@ -38,8 +37,8 @@ namespace UnityEngine
 			}
 		}
 
-		public float pixelWidth => rect.width * Screen.width;
-		public float pixelHeight => rect.height * Screen.height;
+		float pixelWidth => rect.width * Screen.width;
+		float pixelHeight => rect.height * Screen.height;
 		public float aspect => pixelWidth / pixelHeight;
 
 		public Vector3 WorldToViewportPoint(Vector3 world)
@@ -56,14 +55,14 @@ namespace UnityEngine
 			return transform.position + transform.rotation * v;
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(rect.x * Screen.width + v.x * pixelWidth, rect.y * Screen.height + v.y * pixelHeight, v.z);
-		public Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3((s.x - rect.x * Screen.width) / pixelWidth, (s.y - rect.y * Screen.height) / pixelHeight, s.z);
+		Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(rect.x * Screen.width + v.x * pixelWidth, rect.y * Screen.height + v.y * pixelHeight, v.z);
+		Vector3 ScreenToViewportPoint(Vector3 s) => new Vector3((s.x - rect.x * Screen.width) / pixelWidth, (s.y - rect.y * Screen.height) / pixelHeight, s.z);
 		public Vector3 WorldToScreenPoint(Vector3 world) => ViewportToScreenPoint(WorldToViewportPoint(world));
 		public Vector3 ScreenToWorldPoint(Vector3 screen) => ViewportToWorldPoint(ScreenToViewportPoint(screen));
 
 		public Ray ScreenPointToRay(Vector3 screen)
 		{
-			screen.z = nearClipPlane;
+			screen.z = 0f;
 			return new Ray(ScreenToWorldPoint(screen), transform.rotation * new Vector3(0f, 0f, 1f));
 		}
 	}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Collider, BoxCollider, RaycastHit and Rigidbody (not the real engine).
+// Stand-in for Unity's UnityEngine.BoxCollider, RaycastHit and Rigidbody (not the real engine).
 using System;
 
 namespace UnityEngine
@@ -13,23 +13,9 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
-		public Collider collider { get; internal set; }
 	}
 
-	public class Collider : Component
-	{
-		public bool enabled { get; set; } = true;
-		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-		public virtual bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-		{
-			hitInfo = default;
-			return false;
-		}
-	}
-
-	public class BoxCollider : Collider
+	public class BoxCollider : Component
 	{
 		public Vector3 center { get; set; }
 		public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
@@ -48,7 +34,7 @@ namespace UnityEngine
 		}
 
 		// World-space axis-aligned box around the rotated, scaled box.
-		public override Bounds bounds
+		public Bounds bounds
 		{
 			get
 			{
@@ -65,10 +51,10 @@ namespace UnityEngine
 		}
 
 		// Slab test in the box's own space; the ray parameter is the same in both spaces.
-		public override bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default;
-			if (!enabled || !gameObject.activeInHierarchy)
+			if (!gameObject.activeInHierarchy)
 				return false;
 			Vector3 o = ToLocal(ray.origin), d = ToLocal(ray.origin + ray.direction) - o;
 			float tMin = 0f, tMax = maxDistance;
@@ -87,7 +73,6 @@ namespace UnityEngine
 				if (tMin > tMax)
 					return false;
 			}
-			hitInfo = new RaycastHit { point = ray.GetPoint(tMin), distance = tMin, collider = this };
 			return true;
 		}
 	}

@@ -69,11 +69,6 @@ namespace UnityEngine
 			active[i] = t;
 		}
 
-		public static void ClearTouches()
-		{
-			active.Clear();
-		}
-
 		// GetKeyUp is true for exactly one frame after release; a key pressed and released in one frame goes up in the next.
 		public static void PressKey(KeyCode key)
 		{

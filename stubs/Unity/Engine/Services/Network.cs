@@ -7,11 +7,11 @@ namespace UnityEngine
 {
 	public enum RPCMode { Server }
 
-	public enum NetworkStateSynchronization { Off, ReliableDeltaCompressed, Unreliable }
+	public enum NetworkStateSynchronization { ReliableDeltaCompressed = 1, Unreliable = 2 }
 
 	public enum NetworkConnectionError { NoError = 0 }
 
-	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
+	public enum NetworkDisconnection { }
 
 	[AttributeUsage(AttributeTargets.Method)]
 	public sealed class RPC : Attribute

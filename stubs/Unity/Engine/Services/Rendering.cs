@@ -12,15 +12,6 @@ namespace UnityEngine
 		[System.NonSerialized] Renderer matOwner;
 
 		public bool enabled { get; set; } = true;
-		public Material sharedMaterial
-		{
-			get => mat;
-			set
-			{
-				mat = value;
-				matOwner = null;
-			}
-		}
 
 		// Like the engine, the first read gives this renderer its own copy of the shared material.
 		public Material material
@@ -51,14 +42,9 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Bounds bounds { get; private set; }
 
 		public void RecalculateBounds()
 		{
-			Bounds b = new Bounds(vertices.Length > 0 ? vertices[0] : Vector3.zero, Vector3.zero);
-			foreach (Vector3 v in vertices)
-				b.Encapsulate(v);
-			bounds = b;
 		}
 
 		public void RecalculateNormals()
