@@ -78,8 +78,22 @@ public class ColliderButton : MonoBehaviour
 	}
 
 	// True in the frame a touch or the mouse button is released over the collider, so every
-	// caller in that frame sees the same click.
+	// caller in that frame sees the same click; a click in a frame without a physics step also
+	// counts in the first physics step after it (the tank game reads Ready and Fire there).
 	public bool GetClicked()
+	{
+		return ClickedNow() || Time.inFixedTimeStep && pendingClick > Time.time - Time.fixedDeltaTime;
+	}
+
+	private float pendingClick = -1f;
+
+	void Update()
+	{
+		if (ClickedNow() && Time.fixedTime <= Time.time - Time.deltaTime)
+			pendingClick = Time.time;
+	}
+
+	private bool ClickedNow()
 	{
 		foreach (Touch t in Input.touches)
 		{

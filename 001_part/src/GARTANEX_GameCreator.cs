@@ -219,7 +219,7 @@ public class GARTANEX_GameCreator : Singleton<GARTANEX_GameCreator> {
         Singleton<TwoPlayerFunCamera>.Instance.ExtraBorderDist.y = 0.3f;
         tg.SoccerPlayerPrefab = SoccerGamePrefab_Player;
         tg.ControlPrefab = SoccerGamePrefab_Control;
-        tg.PlayerMode = mode;
+        tg.PlayerMode = versus ? TwoPlayerFunSettings.PlayerFunMode.One : mode;
         tg.PointsLimit = 5;
 		trackgamesetup = "Ballcontrol:"+ballcontrolmode;
         tg.LocalStart();

@@ -37,7 +37,7 @@ public class UDP_Ping {
 
     public UDP_Ping()
     {
-        udpclient = new UdpClient();
+        udpclient = new UdpClient(0);
         udpclient.Client.ReceiveTimeout = 500;
         udpclient.Client.SendTimeout = 500;       
         

@@ -160,6 +160,7 @@ namespace StandIns
 			lock(this)
 				clients.Remove(c);
 			tcp.Close();
+			Console.WriteLine("Client " + c.Uuid + " (" + c.Teamname + ") disconnected");
 		}
 
 		void Send(Client c, string name, object data)
@@ -186,6 +187,8 @@ namespace StandIns
 		void Handle(Client c, MessageRoot m)
 		{
 			Dictionary<string, object> d = m.Data as Dictionary<string, object>;
+			if(c.Uuid == null && m.MessageName != "RequestClientConnection" && m.MessageName != "ReportResult")
+				return;
 			switch(m.MessageName)
 			{
 			case "RequestClientConnection":
@@ -197,6 +200,7 @@ namespace StandIns
 				c.Uuid = Get(d, "LastUUID") ?? Guid.NewGuid().ToString();
 				c.Teamname = Get(d, "Teamname") ?? c.Teamname;
 				Send(c, "ConnectionAccepted", c.Uuid);
+				Console.WriteLine("Client " + c.Uuid + " (" + c.Teamname + ") connected");
 				break;
 			case "GetZones":
 				Dictionary<string, object> zones = new Dictionary<string, object>();
@@ -267,16 +271,18 @@ namespace StandIns
 			return n;
 		}
 
-		// StartOffset -1 centres the page on the client's own row, -2 shows the last page.
+		// Pages of max rows start at multiples of max (so the client's Up and Down, which step by its row
+		// count, never reach the commands): StartOffset -1 is the client's own page, -2 the last one.
 		Dictionary<string, object> Ranking(Client c, string zone, string game, int max, int offset)
 		{
 			List<Entry> list = Sorted(Key(zone, game));
 			int me = list.FindIndex(e => Mine(c, e));
 			if(offset == -1)
-				offset = me - max / 2;
+				offset = me;
 			if(offset == -2)
-				offset = list.Count - max;
-			offset = Math.Max(0, Math.Min(offset, list.Count - max));
+				offset = list.Count - 1;
+			offset = Math.Max(0, Math.Min(offset, list.Count - 1));
+			offset -= offset % max;
 			List<Entry> page = list.Skip(offset).Take(max).ToList();
 			return new Dictionary<string, object>
 			{

@@ -35,6 +35,8 @@ namespace UnityEngine
 		internal static bool inFixed;
 
 		public static float time { get { return (float)(inFixed ? fixedNow : now); } }
+		public static float fixedTime { get { return (float)fixedNow; } }
+		public static bool inFixedTimeStep { get { return inFixed; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup { get { return (float)real; } }

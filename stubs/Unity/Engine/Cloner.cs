@@ -7,7 +7,7 @@ using System.Reflection;
 namespace UnityEngine
 {
 	// Copies a whole hierarchy. Component fields are copied (not [NonSerialized] ones); references into the
-	// hierarchy, also inside arrays and List<>, point at the copies; arrays and lists are new; other
+	// hierarchy, also inside arrays, List<> and [Serializable] classes, point at the copies; arrays, lists and those classes are new; other
 	// reference-type fields keep what the new component's initializer made, if anything.
 	internal static class Cloner
 	{
@@ -93,9 +93,19 @@ namespace UnityEngine
 					copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
 				return copy;
 			}
-			if (value is null || value is string || value.GetType().IsValueType || fresh is null)
+			if (value is null || value is string || value.GetType().IsValueType)
 				return value;
-			return fresh;
+			// A [Serializable] class of the game's or a plug-in's (not the runtime's) is copied field by field, as the engine serializes it.
+			Type type = value.GetType();
+			if (type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly)
+			{
+				object copy = Activator.CreateInstance(type, true);
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+					if (!f.IsDefined(typeof(NonSerializedAttribute)))
+						f.SetValue(copy, Map(f.GetValue(value), f.GetValue(copy), map));
+				return copy;
+			}
+			return fresh ?? value;
 		}
 	}
 }

@@ -53,6 +53,7 @@ namespace UnityEngine
 			Time.delta = deltaTime * Time.timeScale;
 			Time.real += deltaTime;
 			Time.now += Time.delta;
+			Network.Pump();
 			Time.inFixed = true;
 			while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-7)
 			{

@@ -43,7 +43,7 @@ namespace FarseerPhysics
 				if (b.invMass == 0f)
 					continue;
 				b.LinearVelocity *= 1f / (1f + dt * b.LinearDamping);
-				b.position += b.LinearVelocity * dt;
+				Sweep(b, b.LinearVelocity * dt, live);
 				b.rotation += b.AngularVelocity * dt;
 			}
 			for (int i = 0; i < live.Count; i++)
@@ -59,6 +59,27 @@ namespace FarseerPhysics
 			foreach (FSBody b in live)
 				if (b.inWorld && b.invMass > 0f)
 					b.UserFSBodyComponent.ResetInterpolation();
+		}
+
+		// A fast body moves in steps of half its smallest fixture and stops at the first plain static body (one without
+		// OnCollision) it touches, as Farseer's continuous collision keeps it from passing through walls.
+		static void Sweep(FSBody b, FVector2 move, List<FSBody> live)
+		{
+			float size = float.MaxValue;
+			foreach (FSFixture f in b.FixtureList)
+				size = Math.Min(size, f.bound);
+			int n = Math.Clamp((int)Math.Ceiling(move.Length() * 2f / size), 1, 16);
+			for (int k = 0; k < n; k++)
+			{
+				b.position += move * (1f / n);
+				if (n > 1)
+					foreach (FSBody s in live)
+						if (s.invMass == 0f && s.OnCollision == null)
+							foreach (FSFixture fa in b.FixtureList)
+								foreach (FSFixture fs in s.FixtureList)
+									if (Overlap(fa, fs, out _, out _, out _))
+										return;
+			}
 		}
 
 		static void Collide(FSFixture fa, FSFixture fb)

@@ -5,6 +5,7 @@ using UnityEngine;
 public class RageSpline : MonoBehaviour
 {
 	// A path through control points in the object's local space, as a polyline; t in 0..1 runs over it with an equal share per segment.
+	[System.Serializable]
 	public class Path
 	{
 		public List<Vector3> points = new List<Vector3>();

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.PlayerPrefs (not the real engine): keys kept in a text file, one "key<TAB>type<TAB>value" a line.
+// Stand-in for Unity's UnityEngine.PlayerPrefs (not the real engine): keys kept in a text file, one "key<TAB>type<TAB>value" a line,
+// written like the engine's: at Save, before the file changes and at exit (not at every change, which the rate timer makes each frame).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,12 @@ namespace UnityEngine
 	{
 		static Dictionary<string, object> values;
 		static string path;
+		static bool dirty;
+
+		static PlayerPrefs()
+		{
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => Flush();
+		}
 
 		// The file is $UNITY_PLAYERPREFS, else ~/.unity_playerprefs (or ./unity_playerprefs when there is no home folder).
 		public static string FilePath
@@ -27,6 +34,7 @@ namespace UnityEngine
 			}
 			set
 			{
+				Flush();
 				path = value;
 				values = null;
 			}
@@ -52,8 +60,15 @@ namespace UnityEngine
 			}
 		}
 
+		static void Flush()
+		{
+			if (dirty)
+				Save();
+		}
+
 		public static void Save()
 		{
+			dirty = false;
 			var lines = new List<string>();
 			foreach (var kv in Values)
 			{
@@ -69,7 +84,7 @@ namespace UnityEngine
 		static void Set(string key, object value)
 		{
 			Values[key] = value;
-			Save();
+			dirty = true;
 		}
 
 		static T Get<T>(string key, T defaultValue) => Values.TryGetValue(key, out object v) && v is T t ? t : defaultValue;
@@ -85,13 +100,13 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			if (Values.Remove(key))
-				Save();
+				dirty = true;
 		}
 
 		public static void DeleteAll()
 		{
 			Values.Clear();
-			Save();
+			dirty = true;
 		}
 	}
 }

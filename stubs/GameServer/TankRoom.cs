@@ -1,0 +1,284 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+// Tank Fight on the server: the map's allowed box, walls and start points come from the client's own map prefabs
+// (LocalGameScene's builders); tanks turn to the input's direction angle and drive, shells fly straight and end at
+// walls; a hit scores for the shooter's team and the hit tank comes back after 3 s; PointLimit or the time ends the game.
+public class TankRoom : Room
+{
+	public class Map
+	{
+		public Vector2 Center;
+		public float Size;
+		public Vector2 Half;
+		public List<(Vector2 min, Vector2 max)> Walls = new List<(Vector2, Vector2)>();
+		public List<Vector2> Starts = new List<Vector2>();
+	}
+
+	class Tank
+	{
+		public int ID, Team, Local;
+		public GameServer.Member Owner;
+		public NetworkViewID Input;
+		public Vector2 Pos;
+		public float Angle, Target, Reload, Dead, NextBotMove;
+		public bool Active, Ready, Forward, Back, Fire, Bot;
+	}
+
+	class Shell
+	{
+		public int ID;
+		public Tank Owner;
+		public Vector2 Pos, Vel;
+		public float Age;
+	}
+
+	static List<Map> maps;
+	Map map;
+	readonly List<Tank> tanks = new List<Tank>();
+	readonly List<Shell> shells = new List<Shell>();
+	int[] points;
+	int nextShell = 10;
+	bool running;
+	float textFor;
+
+	// The map prefabs built once (as assets) with the example's builders.
+	public static void LoadMaps()
+	{
+		if (maps != null)
+			return;
+		GARTANEX_GameCreator creator = null;
+		PlayerLoop.CreatePrefab("ServerMaps", go => creator = LocalGameScene.Creator());
+		maps = creator.TankFightGamePrefabs.Select(p =>
+		{
+			BoxCollider box = p.GetComponent<BoxCollider>();
+			Map m = new Map { Center = box.center, Size = Mathf.Max(box.size.x, box.size.y), Half = box.size * 0.5f };
+			foreach (FSShapeComponent s in p.GetComponentsInChildren<FSShapeComponent>(true))
+			{
+				Vector2 o = s.transform.position;
+				m.Walls.Add((new Vector2(s.PolygonCoordinates.Min(v => v.x), s.PolygonCoordinates.Min(v => v.y)) + o, new Vector2(s.PolygonCoordinates.Max(v => v.x), s.PolygonCoordinates.Max(v => v.y)) + o));
+			}
+			foreach (TankStartPoint t in p.GetComponentsInChildren<TankStartPoint>(true))
+				m.Starts.Add(t.transform.position);
+			return m;
+		}).ToList();
+	}
+
+	protected override void Setup()
+	{
+		LoadMaps();
+		MapID = Mathf.Clamp(MapID, 0, maps.Count - 1);
+		map = maps[MapID];
+		int team = 0;
+		foreach (GameServer.Member m in Players)
+		{
+			for (int i = 0; i < m.LocalPlayers; i++)
+				tanks.Add(new Tank { ID = tanks.Count, Team = team, Local = i, Owner = m });
+			team++;
+		}
+		while (tanks.Count < 2)
+			tanks.Add(new Tank { ID = tanks.Count, Team = team++, Bot = true, Ready = true });
+		points = new int[team];
+	}
+
+	Color TeamColor(Tank t) => Colors[t.Team % Colors.Length];
+
+	protected override void AddObjects(GameServer.Member m)
+	{
+		foreach (Tank t in tanks)
+			Net.RPC(m.Player, View, "Client_AddTank", t.ID, (Vector3)t.Pos, Quaternion.Euler(0f, 0f, t.Angle), V(TeamColor(t)), V(t.Local == 0 ? Color.gray : Color.white));
+		Net.RPC(m.Player, View, "Client_SetEngines", running);
+		if (!running && !Finished)
+			Net.RPC(m.Player, View, "Client_SetCentralText", "Touch Ready!", true, true, true, 1f);
+	}
+
+	protected override void AddControls(GameServer.Member m)
+	{
+		foreach (Tank t in tanks.Where(t => t.Owner == m))
+			Net.RPC(m.Player, View, "Client_AddInputControl", t.Local, m.LocalPlayers == 2 ? t.Local * 3 : t.Local, true, V(TeamColor(t)), V(t.Local == 0 ? Color.black : Color.white), false, t.ID);
+	}
+
+	void ToInput(Tank t, string rpc, params object[] args)
+	{
+		if (t.Input != NetworkViewID.unassigned && !t.Owner.Left)
+			Net.RPC(t.Owner.Player, t.Input, rpc, args);
+	}
+
+	string Score(int team) => points[team] + " of " + Server.PointLimit;
+
+	public override void Receive(NetworkServer.Message m)
+	{
+		if (m.Name == "Server_AddTankFightInputReceiver")
+		{
+			Tank t = tanks.Find(x => x.Owner != null && x.Owner.Player == m.Sender && x.Local == (int)m.Args[1]);
+			if (t == null)
+				return;
+			t.Input = (NetworkViewID)m.Args[0];
+			ToInput(t, "Client_AllowToSendData");
+			ToInput(t, "SetMode", (int)(Finished ? VehicleControls.Mode.Finished : running ? VehicleControls.Mode.Play : VehicleControls.Mode.WaitReady));
+			ToInput(t, "SetClientScoreText", Score(t.Team));
+			return;
+		}
+		Tank tank = tanks.Find(x => x.Input == m.View && x.Input != NetworkViewID.unassigned && x.Owner.Player == m.Sender);
+		if (tank == null)
+			return;
+		if (m.Name == "ClientClickedReady")
+			tank.Ready = true;
+		else if (m.Name == "ClientClickedFire")
+			tank.Fire = true;
+		else if (m.Name == "OnSerializeNetworkView")
+		{
+			m.Stream.Serialize(ref tank.Forward);
+			m.Stream.Serialize(ref tank.Target);
+			m.Stream.Serialize(ref tank.Back);
+		}
+	}
+
+	protected override void Update(float dt)
+	{
+		if (textFor > 0 && (textFor -= dt) <= 0)
+			CentralText("", false);
+		if (!running)
+		{
+			if (tanks.All(t => t.Ready || t.Owner != null && t.Owner.Left))
+			{
+				running = true;
+				foreach (Tank t in tanks)
+					Spawn(t);
+				ToAll("Client_SetEngines", true);
+				CentralText("Go!");
+				textFor = 1.5f;
+			}
+			return;
+		}
+		TimeLeft -= dt;
+		foreach (Tank t in tanks)
+		{
+			if (!t.Active)
+			{
+				if (t.Dead > 0 && (t.Dead -= dt) <= 0)
+					Spawn(t);
+				continue;
+			}
+			if (t.Bot)
+				Bot(t, dt);
+			float diff = Mathf.Repeat(t.Target - t.Angle + 180f, 360f) - 180f;
+			t.Angle += Mathf.Clamp(diff, -160f * dt, 160f * dt);
+			Vector2 dir = Quaternion.Euler(0f, 0f, t.Angle) * Vector3.up;
+			if (Mathf.Abs(diff) < 25f && (t.Forward || t.Back))
+				Move(t, dir * (t.Forward ? 17f : -15.6f) * dt);
+			t.Reload -= dt;
+			if (t.Fire && t.Reload <= 0)
+			{
+				t.Reload = TankPhysics.ReloadTime;
+				Shell s = new Shell { ID = nextShell, Owner = t, Pos = t.Pos + dir * 6f, Vel = dir * 50f };
+				nextShell = nextShell >= 250 ? 10 : nextShell + 1;
+				shells.Add(s);
+				ToAll("Client_AddShell", s.ID, (Vector3)s.Pos, V(TeamColor(t)));
+				if (!t.Bot)
+					ToInput(t, "SetClientReloadTime", TankPhysics.ReloadTime);
+			}
+			t.Fire = false;
+		}
+		foreach (Shell s in shells.ToList())
+		{
+			s.Pos += s.Vel * dt;
+			s.Age += dt;
+			Tank hit = tanks.Find(t => t.Active && t != s.Owner && (t.Pos - s.Pos).magnitude < 4f);
+			if (hit == null && s.Age < 4f && !Blocked(s.Pos, 0.5f))
+				continue;
+			shells.Remove(s);
+			ToAll("Client_DestroyShell", s.ID, true);
+			if (hit == null)
+				continue;
+			hit.Active = false;
+			hit.Dead = 3f;
+			points[s.Owner.Team] += hit.Team == s.Owner.Team ? -1 : 1;
+			foreach (Tank t in tanks.Where(t => t.Team == s.Owner.Team))
+				ToInput(t, "SetClientScoreText", Score(t.Team));
+		}
+		if (points.Max() >= Server.PointLimit || TimeLeft <= 0)
+			End();
+	}
+
+	void Bot(Tank t, float dt)
+	{
+		Tank enemy = tanks.Where(x => x.Active && x.Team != t.Team).OrderBy(x => (x.Pos - t.Pos).sqrMagnitude).FirstOrDefault();
+		if ((t.NextBotMove -= dt) <= 0)
+		{
+			t.NextBotMove = 1f + Rnd() * 2f;
+			t.Target = enemy != null && Rnd() < 0.5f ? Mathf.Atan2(-(enemy.Pos.x - t.Pos.x), enemy.Pos.y - t.Pos.y) * Mathf.Rad2Deg : Rnd() * 360f;
+			t.Forward = Rnd() < 0.7f;
+		}
+		t.Fire = enemy != null && Rnd() < 0.3f * dt;
+	}
+
+	bool Blocked(Vector2 p, float r)
+	{
+		Vector2 half = map.Half - new Vector2(r, r);
+		if (Mathf.Abs(p.x - map.Center.x) > half.x || Mathf.Abs(p.y - map.Center.y) > half.y)
+			return true;
+		return map.Walls.Any(w => p.x > w.min.x - r && p.x < w.max.x + r && p.y > w.min.y - r && p.y < w.max.y + r);
+	}
+
+	void Move(Tank t, Vector2 d)
+	{
+		foreach (Vector2 step in new[] { new Vector2(d.x, 0f), new Vector2(0f, d.y) })
+			if (!Blocked(t.Pos + step, 3.5f) && !tanks.Any(o => o != t && o.Active && (o.Pos - t.Pos - step).magnitude < 7f))
+				t.Pos += step;
+	}
+
+	void Spawn(Tank t)
+	{
+		List<Vector2> free = map.Starts.Where(p => tanks.All(o => o == t || !o.Active || (o.Pos - p).magnitude > 30f)).ToList();
+		t.Pos = (free.Count > 0 ? free : map.Starts)[rng.Next(free.Count > 0 ? free.Count : map.Starts.Count)];
+		Vector2 toCentre = map.Center - t.Pos;
+		t.Angle = t.Target = Mathf.Atan2(-toCentre.x, toCentre.y) * Mathf.Rad2Deg;
+		t.Active = true;
+		t.Reload = 0f;
+		ToAll("Client_SpawnTank", t.ID, (Vector3)t.Pos, Quaternion.Euler(0f, 0f, t.Angle));
+		ToInput(t, "SetMode", (int)VehicleControls.Mode.Play);
+	}
+
+	void End()
+	{
+		running = false;
+		foreach (Tank t in tanks)
+			ToInput(t, "SetMode", (int)VehicleControls.Mode.Finished);
+		ToAll("Client_SetEngines", false);
+		int best = points.Max();
+		List<Tank> heads = tanks.Where(t => t.Local == 0).ToList();
+		CentralText(points.Count(p => p == best) > 1 ? "Draw!" : Name(heads.First(t => points[t.Team] == best)) + " wins!");
+		Finish(heads.Select(t => (Name(t), t.Owner?.Uuid, TeamColor(t), points[t.Team] + " Hits", (float)points[t.Team], t.Owner != null && t.Owner.Left)).ToList());
+	}
+
+	static string Name(Tank t) => t.Bot ? "Bot " + t.ID : t.Owner.Name;
+
+	protected override void WriteObjects(BitStream s)
+	{
+		char count = (char)(tanks.Count + shells.Count);
+		s.Serialize(ref count);
+		foreach (Tank t in tanks)
+		{
+			Header(s, t.ID, 3);
+			bool active = t.Active;
+			s.Serialize(ref active);
+			if (!active)
+				continue;
+			WritePosition(s, t.Pos, map.Center, map.Size);
+			WriteAngle(s, t.Angle);
+			char volume = (char)(t.Forward || t.Back ? 160 : 70), pitch = (char)(t.Forward || t.Back ? 128 : 64);
+			s.Serialize(ref volume);
+			s.Serialize(ref pitch);
+		}
+		foreach (Shell sh in shells)
+		{
+			Header(s, sh.ID, 2);
+			bool active = true;
+			s.Serialize(ref active);
+			WritePosition(s, sh.Pos, map.Center, map.Size);
+			WriteAngle(s, Mathf.Atan2(-sh.Vel.x, sh.Vel.y) * Mathf.Rad2Deg);
+		}
+	}
+}
