@@ -17,7 +17,7 @@ public static class MenuScene
 			g.AddComponent<GoogleAnalyticsV4>();
 			g.AddComponent<GARTANEX_Global>().isTestMode = true;
 		}).GetComponent<GARTANEX_Global>();
-		new GameObject("ClientMainServerConnection").AddComponent<ClientMainServerConnection>();
+		new GameObject("ClientMainServerConnection").AddComponent<ClientMainServerConnection>().gameObject.AddComponent<RealTimePacer>();
 		new GameObject("SpecialOfferUpdater").AddComponent<SpecialOfferUpdater>();
 		Button(menu, "SettingsButton", "Settings", menu, "OnSettings");
 
@@ -30,7 +30,15 @@ public static class MenuScene
 		group = Child(d, "Online");
 		Label(group, "Caption", "Play online");
 		for (int n = 1; n <= 4; n++)
-			Free(Button(group, "Players" + n, n + (n == 1 ? " Player" : " Players"), menu, "OnOnlinePlayerCountSelected"));
+		{
+			GameObject b = Button(group, "Players" + n, n + (n == 1 ? " Player" : " Players"), menu, "OnOnlinePlayerCountSelected");
+			Free(b);
+			// Online, 3 and 4 players on one tablet need the full version.
+			PFPurchasableItem item = b.GetComponent<PFPurchasableItem>();
+			item.NeedToPay_OnlineGame = n > 2;
+			if (n > 2)
+				item.ShowIfNotPurchased = Label(b, "Lock", "paid").gameObject;
+		}
 		c.Dialog_PlayerCountSelection = d;
 
 		d = c.Dialog_ZoneSelection = Dialog("Dialog_ZoneSelection", "Select a gaming zone");
@@ -71,7 +79,7 @@ public static class MenuScene
 
 		d = c.Dialog_RaceSetup = Dialog("Dialog_RaceSetup", "Car Race");
 		RacePanelControl race = d.AddComponent<RacePanelControl>();
-		race.TracksSelection = List(d, "Tracks", "Track", "Oval", "Eight", "Canyon", "Forest");
+		race.TracksSelection = List(d, "Tracks", "Track", "Oval", "Square", "Oval 2", "Square 2");
 		race.SpeedSlider = Slider(d, "Speed", "Speed");
 		race.GripSlider = Slider(d, "Grip", "Grip");
 		race.RankingButton = Setup(d, "OnCarRacePlay");
@@ -83,7 +91,8 @@ public static class MenuScene
 		RankingPage ranking = c.Dialog_RankingPage = d.AddComponent<RankingPage>();
 		ranking.Title = d.transform.GetChild(0).GetComponent<UILabel>();
 		ranking.RankingServerInfo = Label(d, "ServerInfo", "");
-		for (int i = 0; i <= 10; i++)
+		// 16 rows, the page size the client asks the main server for.
+		for (int i = 0; i <= 16; i++)
 		{
 			RankingEntry row = Add<RankingEntry>(d, "Row" + i, 0f, -i);
 			bool head = i == 0;
@@ -113,7 +122,7 @@ public static class MenuScene
 		c.Dialog_PurchaseFullVersion = Purchase("Dialog_PurchaseFullVersion", "This needs the full version.");
 		c.Dialog_PurchaseFullVersionInvite = Purchase("Dialog_PurchaseFullVersionInvite", "Get the full version: all maps and tracks, no ads.");
 
-		d = c.Dialog_ClearRankings = Dialog("Dialog_ClearRankings", "Clear all rankings?");
+		d = c.Dialog_ClearRankings = Dialog("Dialog_ClearRankings", "Clear your team's rankings?");
 		Button(d, "ClearRankings", "Clear", menu, "OnClearRankings");
 
 		c.Dialog_RatingDialog = Dialog("Dialog_RatingDialog", "Rate the game");
@@ -192,5 +201,23 @@ public static class MenuScene
 			item.ShowIfNotPurchased.SetActive(false);
 		}
 		return list;
+	}
+}
+
+// The engine runs in real time, the stand-in loop as fast as it can: while the main server connection is open (or
+// opening), frames are paced to the wall clock, so the server's replies and timers line up with the menu's clock.
+public class RealTimePacer : MonoBehaviour
+{
+	readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+	double wall = -1, lastReal;
+
+	void Update()
+	{
+		double step = Time.realtimeSinceStartup - lastReal, now = clock.Elapsed.TotalSeconds;
+		lastReal = Time.realtimeSinceStartup;
+		if (!ClientMainServerConnection.Instance.IsClientConnected() || wall < 0 || now - wall > 0.25)
+			wall = now;
+		else if ((wall += step) > now)
+			System.Threading.Thread.Sleep((int)((wall - now) * 1000));
 	}
 }

@@ -3,7 +3,8 @@ using FarseerPhysics.Dynamics;
 using UnityEngine;
 using static SceneKit;
 
-// Car Race prefabs of the local game scene: tracks (counter-clockwise centre lines, start line at point 0), car, controls and position marker.
+// Car Race prefabs of the local game scene: tracks (counter-clockwise centre lines, start line at point 0), car,
+// controls and position marker.
 public static partial class LocalGameScene
 {
 	// Road half-width, grass beyond the road (outside, inside) and wall thickness.
@@ -42,14 +43,15 @@ public static partial class LocalGameScene
 			m.TeamCarRenderer = Add<MeshRenderer>(go, "TeamCar");
 			m.Borderline = Add<RageSpline>(go, "Borderline");
 		});
-		GameObject oval = RaceTrack("Track0_Oval", creator, shot, 0, -30, 40, -30, 55, -15, 55, 15, 40, 30, -40, 30, -55, 15, -55, -15, -40, -30);
-		GameObject square = RaceTrack("Track1_Square", creator, shot, 0, -45, 35, -45, 45, -35, 45, 35, 35, 45, -35, 45, -45, 35, -45, -35, -35, -45);
+		GameObject oval = RaceTrack("RaceTrackOval", creator, shot, 0, -30, 40, -30, 55, -15, 55, 15, 40, 30, -40, 30, -55, 15, -55, -15, -40, -30);
+		GameObject square = RaceTrack("RaceTrackSquare", creator, shot, 0, -45, 35, -45, 45, -35, 45, 35, 35, 45, -35, 45, -45, 35, -45, -35, -35, -45);
 		// The menu lists four tracks; the paid ids 2 and 3 repeat the two built ones.
 		creator.RaceGamePrefab_Tracks = new List<GameObject> { oval, square, oval, square };
 	}
 
-	// xy: the centre line's points. The road is one static body of convex quads (one a segment) under TrackScript, created before any other body so that its
-	// FixedUpdate steps the world between TrackScript's clear and the cars' reads; the walls (quads along both road edges) push cars back.
+	// xy: the centre line's points. The road is one static body of convex quads (one a segment) under TrackScript,
+	// created before any other body so that its FixedUpdate steps the world between TrackScript's clear and the
+	// cars' reads; the walls (quads along both sides, beyond the grass) push cars back.
 	static GameObject RaceTrack(string name, GARTANEX_GameCreator creator, AudioClip shot, params float[] xy)
 	{
 		return PlayerLoop.CreatePrefab(name, go =>
@@ -57,7 +59,9 @@ public static partial class LocalGameScene
 			Vector2[] c = new Vector2[xy.Length / 2];
 			for (int i = 0; i < c.Length; i++)
 				c[i] = new Vector2(xy[2 * i], xy[2 * i + 1]);
+			// Disabled in the prefab: CreateLocalRaceGame enables it, the online client removes it.
 			RaceGame game = go.AddComponent<RaceGame>();
+			game.enabled = false;
 			game.ControlPrefab = creator.RaceGamePrefab_Controls;
 			game.RaceCarPrefab = creator.RaceGamePrefab_Car;
 			game.ClipStartShot = shot;

@@ -10,6 +10,7 @@ public class MenuTests
 	public void LocalTankSetupStartsTheLocalGameScene()
 	{
 		PlayerLoop.Reset();
+		OnlineSetupControl.StartMode = OnlineSetupControl.StartModeEnum.FirstStart;
 		string prefs = Path.Combine(Path.GetTempPath(), "menu-test.prefs");
 		File.Delete(prefs);
 		PlayerPrefs.FilePath = prefs;

@@ -12,7 +12,12 @@ using Xunit;
 public class OnlineGameTests : IDisposable
 {
 	public OnlineGameTests() { PlayerLoop.Reset(); }
-	public void Dispose() { Network.Disconnect(); PlayerLoop.Reset(); }
+	public void Dispose()
+	{
+		Network.Disconnect();
+		PlayerLoop.Reset();
+		OnlineSetupControl.StartMode = OnlineSetupControl.StartModeEnum.FirstStart;
+	}
 
 	static int FreePort()
 	{
@@ -73,6 +78,7 @@ public class OnlineGameTests : IDisposable
 			c.Execute("tap Continue");
 			c.Execute("wait 0.5");
 			Assert.Equal("OnlineGameSetup", Application.loadedLevelName);
+			Assert.Equal(OnlineSetupControl.StartModeEnum.ShowRanking, OnlineSetupControl.StartMode);
 			Assert.False(Network.isClient);
 		}
 		finally

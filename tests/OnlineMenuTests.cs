@@ -5,19 +5,21 @@ using StandIns;
 using UnityEngine;
 using Xunit;
 
-// The online menu against the stand-in main server on TwoPlayerFunGlobal.MainServerPort (a const) and
-// the UDP ping port 25000 (fixed in ZoneSelectionList), in real time.
+// The online menu against the stand-in main server, in real time. Its ports are fixed (MainServerPort is a
+// const, ZoneSelectionList pings 25000), so it listens on a loopback address of its own.
 [Collection("Engine")]
 public class OnlineMenuTests : IDisposable
 {
-	readonly MainServer server = new MainServer { SearchSeconds = 0.3, CountdownSeconds = 1 };
+	const string Ip = "127.0.0.37";
+	readonly MainServer server = new MainServer { SearchSeconds = 0.3, CountdownSeconds = 1, Address = System.Net.IPAddress.Parse(Ip), GameServerIp = Ip };
 	readonly Commands c = new Commands();
 
 	public OnlineMenuTests()
 	{
 		PlayerLoop.Reset();
 		PlayerPrefs.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "online-menu-test-prefs");
-		TwoPlayerFunGlobal.MainServerAddress = "127.0.0.1";
+		TwoPlayerFunGlobal.MainServerAddress = Ip;
+		server.Zones["Europe"][0] = Ip;
 		OnlineSetupControl.StartMode = OnlineSetupControl.StartModeEnum.FirstStart;
 		server.Start(TwoPlayerFunGlobal.MainServerPort);
 		Scenes.Register();
@@ -29,6 +31,7 @@ public class OnlineMenuTests : IDisposable
 		server.Stop();
 		Network.Disconnect();
 		PlayerLoop.Reset();
+		OnlineSetupControl.StartMode = OnlineSetupControl.StartModeEnum.FirstStart;
 	}
 
 	static string Text(string path) => Commands.Find(path)?.GetComponent<UILabel>().text;
@@ -58,13 +61,15 @@ public class OnlineMenuTests : IDisposable
 	[Fact]
 	public void ZoneListToGameStart()
 	{
+		Assert.Contains("+ [Dialog_PurchaseFullVersion]", c.Execute("tap Online/Players3"));
+		c.Execute("key Escape");
 		ToGameSelection("Players2", "Test Team");
 		c.Execute("tap TankGameButton");
 		c.Execute("tap Dialog_TankSetup/Play");
 		Assert.StartsWith("Searching for Opponents (", Text("Dialog_WaitForGame/Text"));
 		RunUntil(() => Text("Dialog_WaitForGame/Text") == "Starting in 1 seconds");
 		RunUntil(() => Application.loadedLevelName == "ClientGameScene");
-		Assert.Equal("127.0.0.1", GARTANEX_Client.ServerIP);
+		Assert.Equal(Ip, GARTANEX_Client.ServerIP);
 		Assert.Equal(server.GameServerPort, GARTANEX_Client.ServerPort);
 		Assert.Equal(server.GameServerPassword, GARTANEX_Client.Password);
 		MainServer.StartedGame game = server.Started.Single();

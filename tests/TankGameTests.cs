@@ -64,6 +64,8 @@ public class TankGameTests
 				Tap(pads[0].Fire);
 			Frames(1);
 		}
+		Key(KeyCode.LeftArrow, false);
+		Key(KeyCode.RightArrow, false);
 		string winner = TwoPlayerFunSettings.GetPlayerName(0);
 		Assert.Equal("5 of 5", pads[0].InfoText.text);
 		Assert.Equal(new[] { "1.", winner, "5 Rounds Won" }, new[] { Text("Places/Place1"), Text("Names/Name1"), Text("Scores/Score1") });

@@ -64,7 +64,7 @@ public class GameServer
 
 	Room Open(string game, string zone, string competition, string map, List<Member> members)
 	{
-		Room r = game == "Soccer" ? new SoccerRoom() : new TankRoom();
+		Room r = game == "Soccer" ? new SoccerRoom() : game == "CarRace" ? (Room)new RaceRoom() : new TankRoom();
 		r.Server = this;
 		r.ID = ++lastRoom;
 		r.Game = game;
@@ -262,7 +262,8 @@ public abstract class Room
 		}
 		ToAll("Client_StartMoveResultsToFinalPosition");
 		ToAll("Client_AllowToExit");
-		ToAll("Client_SetGameFinished");
+		if (!(this is SoccerRoom))
+			ToAll("Client_SetGameFinished");
 		Console.WriteLine("Room " + ID + " finished: " + string.Join(", ", order.Select(t => t.name + " " + t.result)));
 		if (names.Count > 0)
 			Server.Main?.ReportResult(Zone, Competition, names.ToArray(), points.ToArray(), uuids.ToArray());

@@ -63,6 +63,7 @@ public class TankRoom : Room
 				m.Starts.Add(t.transform.position);
 			return m;
 		}).ToList();
+		RaceRoom.Load(creator.RaceGamePrefab_Tracks);
 	}
 
 	protected override void Setup()

@@ -43,6 +43,8 @@ namespace StandIns
 		public int ClientVersion = 3, CountdownSeconds = 3, GameServerPort = 25002;
 		public double SearchSeconds = 3, IdleSeconds = 60;
 		public string GameServerIp = "127.0.0.1", GameServerPassword = "standin";
+		// Any 127.x.x.x works on Linux; tests use another one than a running stand-in's.
+		public IPAddress Address = IPAddress.Loopback;
 		public Dictionary<string, List<string>> Zones = new Dictionary<string, List<string>> { ["Europe"] = new List<string> { "127.0.0.1" }, ["Asia"] = new List<string> { "127.0.0.2" } };
 		// Results per "zone/competition"; Points are scaled by 1000 (a won game is worth 1000).
 		public readonly Dictionary<string, List<Entry>> Rankings = new Dictionary<string, List<Entry>>();
@@ -67,7 +69,7 @@ namespace StandIns
 		public void Start(int port = 25001, int udpPort = 25000)
 		{
 			running = true;
-			listener = new TcpListener(IPAddress.Loopback, port);
+			listener = new TcpListener(Address, port);
 			listener.Start();
 			Run(() =>
 			{
@@ -79,7 +81,7 @@ namespace StandIns
 			});
 			try
 			{
-				udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, udpPort));
+				udp = new UdpClient(new IPEndPoint(Address, udpPort));
 				Run(() =>
 				{
 					while(running)

@@ -61,8 +61,8 @@ namespace FarseerPhysics
 					b.UserFSBodyComponent.ResetInterpolation();
 		}
 
-		// A fast body moves in steps of half its smallest fixture and stops at the first plain static body (one without
-		// OnCollision) it touches, as Farseer's continuous collision keeps it from passing through walls.
+		// A fast body moves in steps of half its smallest fixture and stops where it runs into a plain static body (one
+		// without OnCollision), as Farseer's continuous collision keeps it from passing through walls.
 		static void Sweep(FSBody b, FVector2 move, List<FSBody> live)
 		{
 			float size = float.MaxValue;
@@ -77,7 +77,7 @@ namespace FarseerPhysics
 						if (s.invMass == 0f && s.OnCollision == null)
 							foreach (FSFixture fa in b.FixtureList)
 								foreach (FSFixture fs in s.FixtureList)
-									if (Overlap(fa, fs, out _, out _, out _))
+									if (Overlap(fa, fs, out FVector2 normal, out _, out _) && FVector2.Dot(move, normal) > 0.25f * move.Length())
 										return;
 			}
 		}
