@@ -47,8 +47,15 @@ public class GameServer
 			while (running)
 			{
 				next += 0.02;
-				lock (this)
-					Step(0.02f);
+				try
+				{
+					lock (this)
+						Step(0.02f);
+				}
+				catch (Exception e)
+				{
+					Console.Error.WriteLine("Game server: " + e);
+				}
 				int sleep = (int)((next - clock.Elapsed.TotalSeconds) * 1000);
 				if (sleep > 0)
 					Thread.Sleep(sleep);
