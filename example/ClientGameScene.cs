@@ -20,6 +20,13 @@ public static class ClientGameScene
 		info.TopText = SceneKit.Text(info.gameObject, "PingText", "", -60f, 46f);
 		info.CenterTextBox = SceneKit.Child(info.gameObject, "CenterTextBox");
 		info.CenterText = SceneKit.Text(info.CenterTextBox, "CenterText", "");
+		// Started without the menu (--watch, --scene): the analytics object the menu leaves behind.
+		if (GARTANEX_Global.Instance == null)
+		{
+			GameObject g = new GameObject("GARTANEX_Global");
+			g.AddComponent<GoogleAnalyticsV4>();
+			g.AddComponent<GARTANEX_Global>().isTestMode = true;
+		}
 		GameObject client = new GameObject("Client");
 		client.AddComponent<NetworkView>().viewID = NetworkViewID.Scene(1);
 		client.AddComponent<GARTANEX_Client>();

@@ -18,6 +18,7 @@ public class OnlineMenuTests : IDisposable
 	{
 		PlayerLoop.Reset();
 		PlayerPrefs.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "online-menu-test-prefs");
+		System.IO.File.Delete(PlayerPrefs.FilePath);
 		TwoPlayerFunGlobal.MainServerAddress = Ip;
 		server.Zones["Europe"][0] = Ip;
 		OnlineSetupControl.StartMode = OnlineSetupControl.StartModeEnum.FirstStart;

@@ -203,6 +203,7 @@ public abstract class Room
 				s.Serialize(ref gameEvent);
 				Net.SendState(m.Player, View, s);
 			}
+			Sent();
 		}
 	}
 
@@ -216,6 +217,7 @@ public abstract class Room
 
 	protected virtual float Rotation => 0f;
 	protected virtual void WritePrefix(BitStream s) { }
+	protected virtual void Sent() { }
 	protected abstract void Setup();
 	protected abstract void AddObjects(GameServer.Member m);
 	protected abstract void AddControls(GameServer.Member m);

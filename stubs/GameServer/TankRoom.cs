@@ -38,6 +38,8 @@ public class TankRoom : Room
 	Map map;
 	readonly List<Tank> tanks = new List<Tank>();
 	readonly List<Shell> shells = new List<Shell>();
+	// One-shot effects for the next state packet (ids of LocalGameScene's EffectsAndSounds: 0 explosion, 1 spawn particles, 3 fire sound, 4 shell explosion).
+	readonly List<(short id, Vector2 pos)> effects = new List<(short, Vector2)>();
 	int[] points;
 	int nextShell = 10;
 	bool running;
@@ -177,6 +179,7 @@ public class TankRoom : Room
 				nextShell = nextShell >= 250 ? 10 : nextShell + 1;
 				shells.Add(s);
 				ToAll("Client_AddShell", s.ID, (Vector3)s.Pos, V(TeamColor(t)));
+				effects.Add((3, t.Pos));
 				if (!t.Bot)
 					ToInput(t, "SetClientReloadTime", TankPhysics.ReloadTime);
 			}
@@ -191,6 +194,7 @@ public class TankRoom : Room
 				continue;
 			shells.Remove(s);
 			ToAll("Client_DestroyShell", s.ID, true);
+			effects.Add((hit == null ? (short)4 : (short)0, s.Pos));
 			if (hit == null)
 				continue;
 			hit.Active = false;
@@ -238,6 +242,7 @@ public class TankRoom : Room
 		t.Angle = t.Target = Mathf.Atan2(-toCentre.x, toCentre.y) * Mathf.Rad2Deg;
 		t.Active = true;
 		t.Reload = 0f;
+		effects.Add((1, t.Pos));
 		ToAll("Client_SpawnTank", t.ID, (Vector3)t.Pos, Quaternion.Euler(0f, 0f, t.Angle));
 		ToInput(t, "SetMode", (int)VehicleControls.Mode.Play);
 	}
@@ -254,12 +259,27 @@ public class TankRoom : Room
 		Finish(heads.Select(t => (Name(t), t.Owner?.Uuid, TeamColor(t), points[t.Team] + " Hits", (float)points[t.Team], t.Owner != null && t.Owner.Left)).ToList());
 	}
 
+	protected override void Sent() => effects.Clear();
+
 	static string Name(Tank t) => t.Bot ? "Bot " + t.ID : t.Owner.Name;
 
 	protected override void WriteObjects(BitStream s)
 	{
-		char count = (char)(tanks.Count + shells.Count);
+		char count = (char)(tanks.Count + shells.Count + effects.Count);
 		s.Serialize(ref count);
+		foreach ((short id, Vector2 pos) e in effects)
+		{
+			Header(s, A42Game_OuputSync.NoOBjectID, 0);
+			float delta = 0f, scale = 1f, pitch = 1f, ttl = 2f;
+			short effect = e.id;
+			Vector3 at = e.pos;
+			s.Serialize(ref delta);
+			s.Serialize(ref effect);
+			s.Serialize(ref at);
+			s.Serialize(ref scale);
+			s.Serialize(ref pitch);
+			s.Serialize(ref ttl);
+		}
 		foreach (Tank t in tanks)
 		{
 			Header(s, t.ID, 3);
