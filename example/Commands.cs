@@ -240,7 +240,8 @@ public class Commands
 		UICheckbox box = go.GetComponent<UICheckbox>();
 		UISlider slider = go.GetComponent<UISlider>();
 		UIButton button = go.GetComponent<UIButton>();
-		return (box != null ? box.isChecked ? " [x]" : " [ ]" : "") + (slider != null ? " = " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture) : "") + (button != null && !button.isEnabled ? " (disabled)" : "");
+		return (box != null ? box.isChecked ? " [x]" : " [ ]" : "") + (slider != null ? " = " + slider.sliderValue.ToString("0.00", CultureInfo.InvariantCulture) : "") + (button != null && !button.isEnabled ? " (disabled)" : "")
+			+ (go.GetComponent<RankingEntry>() is RankingEntry row && row.HighLightBox.GetComponent<UISprite>().color is Color k && k.r > 0.9f && k.b < 0.1f ? " (own)" : "");
 	}
 
 	// The screen as lines: the scene, active dialogs ([Dialog...]), tappable items with their texts and state, other texts.

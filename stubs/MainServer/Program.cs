@@ -9,14 +9,14 @@
 //                             a zone has servers only if it lists the game server's ip (Asia has none)
 // --search-seconds S          search time before a game starts with whoever waits (3)
 // --countdown N               seconds of "Starting in N seconds" (3)
-// --demo-teams N              made-up ranking entries "Team 01".. per zone and competition (40)
+// --demo-teams N              made-up ranking entries "Team 01".. per zone and competition (0)
 using System;
 using System.Linq;
 using System.Threading;
 using StandIns;
 
 MainServer server = new MainServer();
-int port = 25001, udpPort = 25000, teams = 40;
+int port = 25001, udpPort = 25000, teams = 0;
 for(int i = 0; i + 1 < args.Length; i += 2)
 {
 	string v = args[i + 1];
