@@ -139,7 +139,8 @@ public abstract class Room
 	public List<GameServer.Member> Members;
 	public NetworkViewID View;
 	public bool Started, Finished, Done;
-	protected float Time, TimeLeft;
+	protected bool Running;
+	protected float Time, TimeLeft, TextFor;
 	float waited, sendIn, finishedFor;
 	public static readonly Color[] Colors = { new Color(0.9f, 0.2f, 0.2f), new Color(0.2f, 0.4f, 0.95f), new Color(0.2f, 0.8f, 0.2f), new Color(0.95f, 0.85f, 0.1f) };
 
@@ -151,6 +152,7 @@ public abstract class Room
 	protected int TotalPlayers => Math.Max(2, Players.Sum(m => m.LocalPlayers));
 
 	public static Vector3 V(Color c) => new Vector3(c.r, c.g, c.b);
+	protected static Color TeamColor(int team) => Colors[team % Colors.Length];
 
 	public void ToAll(string rpc, params object[] args)
 	{
@@ -180,7 +182,11 @@ public abstract class Room
 		}
 		Time += dt;
 		if (!Finished)
+		{
+			if (TextFor > 0 && (TextFor -= dt) <= 0)
+				CentralText("", false);
 			Update(dt);
+		}
 		else if ((finishedFor += dt) > GARTANEX_Server.DisconnectPlayersAfterGameFinished)
 		{
 			foreach (GameServer.Member m in Online)
@@ -277,4 +283,82 @@ public abstract class Room
 		if (names.Count > 0)
 			Server.Main?.ReportResult(Zone, Competition, names.ToArray(), points.ToArray(), uuids.ToArray());
 	}
+}
+
+// A player's vehicle (tank, car, soccer player) or a bot's; Input is the view of the owner's input sync once it reported.
+public class Vehicle
+{
+	public int ID, Team, Local;
+	public GameServer.Member Owner;
+	public NetworkViewID Input;
+	public Vector2 Pos;
+	public bool Ready, Bot;
+	public bool Left => Owner != null && Owner.Left;
+	public string Name => Bot ? "Bot " + ID : Owner.Name;
+}
+
+// A game of vehicles: one for each local player of each member (the member's index is the team), bots added by the game.
+public abstract class Room<T> : Room where T : Vehicle, new()
+{
+	protected readonly List<T> Vehicles = new List<T>();
+	protected virtual int FirstID => 0;
+	protected virtual string InputReceiverRPC => "Server_AddInputReceiver";
+	protected bool AllReady => Vehicles.All(v => v.Ready || v.Left);
+
+	// Adds the players' vehicles, the teams folded into the first teams; returns the number of members.
+	protected int AddPlayers(int teams = int.MaxValue)
+	{
+		int team = 0;
+		foreach (GameServer.Member m in Players)
+		{
+			for (int i = 0; i < m.LocalPlayers; i++)
+				Vehicles.Add(new T { ID = Vehicles.Count + FirstID, Team = team % teams, Local = i, Owner = m });
+			team++;
+		}
+		return team;
+	}
+
+	protected void AddBot(int team) => Vehicles.Add(new T { ID = Vehicles.Count + FirstID, Team = team, Bot = true, Ready = true });
+
+	protected void ToInput(T v, string rpc, params object[] args)
+	{
+		if (v.Input != NetworkViewID.unassigned && !v.Owner.Left)
+			Net.RPC(v.Owner.Player, v.Input, rpc, args);
+	}
+
+	protected void ToInputs(string rpc, params object[] args)
+	{
+		foreach (T v in Vehicles)
+			ToInput(v, rpc, args);
+	}
+
+	protected override void AddControls(GameServer.Member m)
+	{
+		foreach (T v in Vehicles.Where(v => v.Owner == m))
+			Net.RPC(m.Player, View, "Client_AddInputControl", Controls(v));
+	}
+
+	// Client_AddInputControl's arguments (the tank's and the car's: the tank's input with a fire button).
+	protected virtual object[] Controls(T v) => new object[] { v.Local, v.Owner.LocalPlayers == 2 ? v.Local * 3 : v.Local, this is TankRoom, V(TeamColor(v.Team)), V(v.Local == 0 ? Color.black : Color.white), false, v.ID };
+
+	public override void Receive(NetworkServer.Message m)
+	{
+		if (m.Name == InputReceiverRPC)
+		{
+			T added = Vehicles.Find(x => x.Owner != null && x.Owner.Player == m.Sender && x.Local == (int)m.Args[1]);
+			if (added == null)
+				return;
+			added.Input = (NetworkViewID)m.Args[0];
+			ToInput(added, "Client_AllowToSendData");
+			InputAdded(added);
+			return;
+		}
+		T v = Vehicles.Find(x => x.Input == m.View && x.Input != NetworkViewID.unassigned && x.Owner.Player == m.Sender);
+		if (v != null)
+			Receive(v, m);
+	}
+
+	protected virtual void InputAdded(T v) => ToInput(v, "SetMode", (int)(Finished ? VehicleControls.Mode.Finished : Running ? VehicleControls.Mode.Play : VehicleControls.Mode.WaitReady));
+	// A message from the vehicle's input sync.
+	protected abstract void Receive(T v, NetworkServer.Message m);
 }

@@ -1,3 +1,4 @@
+// Stand-in for the game server's race game (part of the game-server stand-in, see GameServer.cs).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -5,7 +6,7 @@ using UnityEngine;
 // Car Race on the server, on the centre line, start points and laps of the client's own track prefabs: cars always
 // accelerate and turn to the input's direction angle, are kept on the road, count laps along the centre line; the
 // finish order (or the time) ends the game.
-public class RaceRoom : Room
+public class RaceRoom : Room<RaceRoom.Car>
 {
 	public class Track
 	{
@@ -16,20 +17,14 @@ public class RaceRoom : Room
 		public List<(Vector2 pos, float angle)> Starts = new List<(Vector2, float)>();
 	}
 
-	class Car
+	public class Car : Vehicle
 	{
-		public int ID, Team, Local, Place;
-		public GameServer.Member Owner;
-		public NetworkViewID Input;
-		public Vector2 Pos;
+		public int Place;
 		public float Angle, Target, Speed, Progress, FinishTime;
-		public bool Ready, Bot;
 	}
 
 	static List<Track> tracks;
 	Track track;
-	readonly List<Car> cars = new List<Car>();
-	bool running;
 	float countdown = -1;
 	int finished;
 
@@ -52,16 +47,10 @@ public class RaceRoom : Room
 	{
 		MapID = Mathf.Clamp(MapID, 0, tracks.Count - 1);
 		track = tracks[MapID];
-		int team = 0;
-		foreach (GameServer.Member m in Players)
-		{
-			for (int i = 0; i < m.LocalPlayers; i++)
-				cars.Add(new Car { ID = cars.Count, Team = team, Local = i, Owner = m });
-			team++;
-		}
-		while (cars.Count < 2)
-			cars.Add(new Car { ID = cars.Count, Team = team++, Bot = true, Ready = true });
-		foreach (Car c in cars)
+		int team = AddPlayers();
+		while (Vehicles.Count < 2)
+			AddBot(team++);
+		foreach (Car c in Vehicles)
 		{
 			(c.Pos, c.Angle) = track.Starts[c.ID % track.Starts.Count];
 			c.Target = c.Angle;
@@ -71,45 +60,18 @@ public class RaceRoom : Room
 		}
 	}
 
-	Color TeamColor(Car c) => Colors[c.Team % Colors.Length];
-
 	protected override void AddObjects(GameServer.Member m)
 	{
-		foreach (Car c in cars)
-			Net.RPC(m.Player, View, "Client_AddRaceCar", c.ID, (Vector3)c.Pos, Quaternion.Euler(0f, 0f, c.Angle), V(TeamColor(c)), V(c.Local == 0 ? Color.black : Color.white), false);
-		if (!running && countdown < 0 && !Finished)
+		foreach (Car c in Vehicles)
+			Net.RPC(m.Player, View, "Client_AddRaceCar", c.ID, (Vector3)c.Pos, Quaternion.Euler(0f, 0f, c.Angle), V(TeamColor(c.Team)), V(c.Local == 0 ? Color.black : Color.white), false);
+		if (!Running && countdown < 0 && !Finished)
 			Net.RPC(m.Player, View, "Client_SetCentralText", "Touch Ready!", true, true, true, 1f);
-	}
-
-	protected override void AddControls(GameServer.Member m)
-	{
-		foreach (Car c in cars.Where(c => c.Owner == m))
-			Net.RPC(m.Player, View, "Client_AddInputControl", c.Local, m.LocalPlayers == 2 ? c.Local * 3 : c.Local, false, V(TeamColor(c)), V(c.Local == 0 ? Color.black : Color.white), false, c.ID);
-	}
-
-	void ToInput(Car c, string rpc, params object[] args)
-	{
-		if (c.Input != NetworkViewID.unassigned && !c.Owner.Left)
-			Net.RPC(c.Owner.Player, c.Input, rpc, args);
 	}
 
 	void Info(Car c, string text, bool blink = false) => ToInput(c, "SetClientInfoText", text, text != "", blink, V(Color.white), 1f);
 
-	public override void Receive(NetworkServer.Message m)
+	protected override void Receive(Car car, NetworkServer.Message m)
 	{
-		if (m.Name == "Server_AddInputReceiver")
-		{
-			Car c = cars.Find(x => x.Owner != null && x.Owner.Player == m.Sender && x.Local == (int)m.Args[1]);
-			if (c == null)
-				return;
-			c.Input = (NetworkViewID)m.Args[0];
-			ToInput(c, "Client_AllowToSendData");
-			ToInput(c, "SetMode", (int)(Finished ? VehicleControls.Mode.Finished : running ? VehicleControls.Mode.Play : VehicleControls.Mode.WaitReady));
-			return;
-		}
-		Car car = cars.Find(x => x.Input == m.View && x.Input != NetworkViewID.unassigned && x.Owner.Player == m.Sender);
-		if (car == null)
-			return;
 		if (m.Name == "ClientClickedReady")
 			car.Ready = true;
 		else if (m.Name == "OnSerializeNetworkView")
@@ -147,9 +109,9 @@ public class RaceRoom : Room
 
 	protected override void Update(float dt)
 	{
-		if (!running)
+		if (!Running)
 		{
-			if (countdown < 0 && cars.All(c => c.Ready || c.Owner != null && c.Owner.Left))
+			if (countdown < 0 && AllReady)
 				countdown = 3f;
 			if (countdown >= 0)
 			{
@@ -159,8 +121,8 @@ public class RaceRoom : Room
 					CentralText(countdown < 0 ? "Go!" : "" + Mathf.CeilToInt(countdown));
 				if (countdown < 0)
 				{
-					running = true;
-					foreach (Car c in cars)
+					Running = true;
+					foreach (Car c in Vehicles)
 					{
 						ToInput(c, "SetMode", (int)VehicleControls.Mode.Play);
 						Info(c, "Lap 1 of " + track.Rounds);
@@ -173,7 +135,7 @@ public class RaceRoom : Room
 		if (TimeLeft < Server.GameSeconds - 4f && TimeLeft + dt >= Server.GameSeconds - 4f)
 			CentralText("", false);
 		int n = track.Line.Length;
-		foreach (Car c in cars.Where(c => c.FinishTime == 0))
+		foreach (Car c in Vehicles.Where(c => c.FinishTime == 0))
 		{
 			if (c.Bot)
 			{
@@ -208,43 +170,40 @@ public class RaceRoom : Room
 				Info(c, c.Place + ". place!");
 			}
 		}
-		if (cars.Where(c => !c.Bot && !(c.Owner.Left)).All(c => c.FinishTime > 0) || TimeLeft <= 0)
+		if (Vehicles.Where(c => !c.Bot && !c.Left).All(c => c.FinishTime > 0) || TimeLeft <= 0)
 			End();
 	}
 
 	void End()
 	{
-		running = false;
-		foreach (Car c in cars)
-			ToInput(c, "SetMode", (int)VehicleControls.Mode.Finished);
-		List<Car> heads = cars.Where(c => c.Local == 0).ToList();
+		Running = false;
+		ToInputs("SetMode", (int)VehicleControls.Mode.Finished);
+		List<Car> heads = Vehicles.Where(c => c.Local == 0).ToList();
 		Car winner = heads.OrderByDescending(Value).First();
-		CentralText(Name(winner) + " wins!");
-		Finish(heads.Select(c => (Name(c), c.Owner?.Uuid, TeamColor(c), c.FinishTime > 0 ? c.FinishTime.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " s" : "did not finish", Value(c), c.Owner != null && c.Owner.Left)).ToList());
+		CentralText(winner.Name + " wins!");
+		Finish(heads.Select(c => (c.Name, c.Owner?.Uuid, TeamColor(c.Team), c.FinishTime > 0 ? c.FinishTime.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture) + " s" : "did not finish", Value(c), c.Left)).ToList());
 	}
 
-	float Value(Car c) => cars.Where(x => x.Team == c.Team).Max(x => x.FinishTime > 0 ? 10000f - x.FinishTime : x.Progress);
-
-	static string Name(Car c) => c.Bot ? "Bot " + c.ID : c.Owner.Name;
+	float Value(Car c) => Vehicles.Where(x => x.Team == c.Team).Max(x => x.FinishTime > 0 ? 10000f - x.FinishTime : x.Progress);
 
 	protected override void WritePrefix(BitStream s)
 	{
-		char audience = (char)(running ? 120 : 40);
+		char audience = (char)(Running ? 120 : 40);
 		s.Serialize(ref audience);
 	}
 
 	protected override void WriteObjects(BitStream s)
 	{
-		char count = (char)cars.Count;
+		char count = (char)Vehicles.Count;
 		s.Serialize(ref count);
-		foreach (Car c in cars)
+		foreach (Car c in Vehicles)
 		{
 			Header(s, c.ID, 6);
 			bool active = true;
 			s.Serialize(ref active);
 			WritePosition(s, c.Pos, track.Center, track.Size);
 			WriteAngle(s, c.Angle);
-			char pitch = (char)(40 + c.Speed * 4), volume = (char)(running ? 160 : 60), tires = (char)0;
+			char pitch = (char)(40 + c.Speed * 4), volume = (char)(Running ? 160 : 60), tires = (char)0;
 			s.Serialize(ref pitch);
 			s.Serialize(ref volume);
 			s.Serialize(ref tires);

@@ -1,3 +1,4 @@
+// Stand-in for the game server's soccer game (part of the game-server stand-in, see GameServer.cs).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -5,44 +6,34 @@ using UnityEngine;
 // Tablet Soccer on the server, in the field's own (unscaled) frame of LocalGameScene's small-goal field: team 0 keeps
 // goal 0 at +y, team 1 goal 1 at -y; players run to the aim of their touch field, push the ball, a release near the
 // ball kicks it; a goal scores, the field resets; PointLimit or the time ends the game.
-public class SoccerRoom : Room
+public class SoccerRoom : Room<SoccerRoom.Player>
 {
 	const float L = 32f, W = 22f, G = 6f, PlayerR = 5f, BallR = 2.5f;
 
-	class Player
+	public class Player : Vehicle
 	{
-		public int ID, Team, Local;
-		public GameServer.Member Owner;
-		public NetworkViewID Input;
-		public Vector2 Pos, Home, Aim, Vel;
-		public bool Touched, Ready, Bot;
+		public Vector2 Home, Aim, Vel;
+		public bool Touched;
 	}
 
-	readonly List<Player> players = new List<Player>();
 	Vector2 ball, ballVel;
 	readonly int[] goals = new int[2];
-	bool running;
-	float resetIn, textFor;
+	float resetIn;
 	const int BallID = 0;
 
 	protected override float Rotation => 90f;
+	protected override int FirstID => 1;
 	float Scale => 1.2f + Mathf.Sqrt(TotalPlayers * 0.5f) * 0.5f;
 
 	protected override void Setup()
 	{
-		int team = 0;
-		foreach (GameServer.Member m in Players)
-		{
-			for (int i = 0; i < m.LocalPlayers; i++)
-				players.Add(new Player { ID = players.Count + 1, Team = team % 2, Local = i, Owner = m });
-			team++;
-		}
+		AddPlayers(2);
 		for (int t = 0; t < 2; t++)
-			if (!players.Any(p => p.Team == t))
-				players.Add(new Player { ID = players.Count + 1, Team = t, Bot = true, Ready = true });
-		foreach (Player p in players)
+			if (!Vehicles.Any(p => p.Team == t))
+				AddBot(t);
+		foreach (Player p in Vehicles)
 		{
-			List<Player> mates = players.Where(x => x.Team == p.Team).ToList();
+			List<Player> mates = Vehicles.Where(x => x.Team == p.Team).ToList();
 			p.Home = new Vector2((mates.IndexOf(p) + 1f) / (mates.Count + 1f) * 2f * W - W, (p.Team == 0 ? 1f : -1f) * L * 0.5f);
 		}
 		Reset();
@@ -50,7 +41,7 @@ public class SoccerRoom : Room
 
 	void Reset()
 	{
-		foreach (Player p in players)
+		foreach (Player p in Vehicles)
 		{
 			p.Pos = p.Home;
 			p.Vel = Vector2.zero;
@@ -58,26 +49,14 @@ public class SoccerRoom : Room
 		ball = ballVel = Vector2.zero;
 	}
 
-	Color TeamColor(int team) => Colors[team];
-
 	protected override void AddObjects(GameServer.Member m)
 	{
 		Net.RPC(m.Player, View, "Client_AddSoccerBall", BallID, (Vector3)ball, Quaternion.identity);
-		foreach (Player p in players)
+		foreach (Player p in Vehicles)
 			Net.RPC(m.Player, View, "Client_AddSoccerPlayer", p.ID, (Vector3)p.Pos, Quaternion.identity, V(TeamColor(p.Team)), V(p.Local == 0 ? Color.black : Color.white));
 	}
 
-	protected override void AddControls(GameServer.Member m)
-	{
-		foreach (Player p in players.Where(p => p.Owner == m))
-			Net.RPC(m.Player, View, "Client_AddInputControl", p.Local, new Vector3(p.Team, m.LocalPlayers > 1 ? 0.25f + 0.5f * p.Local : 0.5f, 0f), -90f + 180f * p.Team, V(TeamColor(p.Team)), V(p.Local == 0 ? Color.black : Color.white), p.ID, false);
-	}
-
-	void ToInput(Player p, string rpc, params object[] args)
-	{
-		if (p.Input != NetworkViewID.unassigned && !p.Owner.Left)
-			Net.RPC(p.Owner.Player, p.Input, rpc, args);
-	}
+	protected override object[] Controls(Player p) => new object[] { p.Local, new Vector3(p.Team, p.Owner.LocalPlayers > 1 ? 0.25f + 0.5f * p.Local : 0.5f, 0f), -90f + 180f * p.Team, V(TeamColor(p.Team)), V(p.Local == 0 ? Color.black : Color.white), p.ID, false };
 
 	void Texts(Player p, string centre)
 	{
@@ -85,27 +64,19 @@ public class SoccerRoom : Room
 		ToInput(p, "Client_SetText", (int)TouchField.TextPosition.Center, centre ?? "", centre != null);
 	}
 
-	public override void Receive(NetworkServer.Message m)
+	protected override void InputAdded(Player p)
 	{
-		if (m.Name == "Server_AddInputReceiver")
-		{
-			Player p = players.Find(x => x.Owner != null && x.Owner.Player == m.Sender && x.Local == (int)m.Args[1]);
-			if (p == null)
-				return;
-			p.Input = (NetworkViewID)m.Args[0];
-			ToInput(p, "Client_AllowToSendData");
-			ToInput(p, "Client_SetMode", (int)(running ? TouchField.FieldMode.Playing : TouchField.FieldMode.Waiting_Start));
-			Texts(p, running ? null : "Touch to start");
-			return;
-		}
-		Player pl = players.Find(x => x.Input == m.View && x.Input != NetworkViewID.unassigned && x.Owner.Player == m.Sender);
-		if (pl == null)
-			return;
+		ToInput(p, "Client_SetMode", (int)(Running ? TouchField.FieldMode.Playing : TouchField.FieldMode.Waiting_Start));
+		Texts(p, Running ? null : "Touch to start");
+	}
+
+	protected override void Receive(Player pl, NetworkServer.Message m)
+	{
 		if (m.Name == "Server_TouchFieldUntouched")
 		{
 			pl.Ready = true;
 			Vector2 push = (Vector3)m.Args[0];
-			if (running && (ball - pl.Pos).magnitude < PlayerR + BallR + 4f && push.magnitude > 0.05f)
+			if (Running && (ball - pl.Pos).magnitude < PlayerR + BallR + 4f && push.magnitude > 0.05f)
 				ballVel = push.normalized * 70f;
 		}
 		else if (m.Name == "OnSerializeNetworkView")
@@ -123,14 +94,12 @@ public class SoccerRoom : Room
 
 	protected override void Update(float dt)
 	{
-		if (textFor > 0 && (textFor -= dt) <= 0)
-			CentralText("", false);
-		if (!running)
+		if (!Running)
 		{
-			if (players.All(p => p.Ready || p.Owner != null && p.Owner.Left))
+			if (AllReady)
 			{
-				running = true;
-				foreach (Player p in players)
+				Running = true;
+				foreach (Player p in Vehicles)
 				{
 					ToInput(p, "Client_SetMode", (int)TouchField.FieldMode.Playing);
 					Texts(p, null);
@@ -146,7 +115,7 @@ public class SoccerRoom : Room
 				Reset();
 			return;
 		}
-		foreach (Player p in players)
+		foreach (Player p in Vehicles)
 		{
 			if (p.Bot)
 			{
@@ -184,10 +153,10 @@ public class SoccerRoom : Room
 			goals[scorer]++;
 			ToAll("Client_PlayGoalSound");
 			CentralText("Goal!");
-			textFor = 2f;
+			TextFor = 2f;
 			resetIn = 2f;
 			ballVel = Vector2.zero;
-			foreach (Player p in players)
+			foreach (Player p in Vehicles)
 				Texts(p, null);
 		}
 		if (goals.Max() >= Server.PointLimit || TimeLeft <= 0)
@@ -196,14 +165,13 @@ public class SoccerRoom : Room
 
 	void End()
 	{
-		running = false;
-		foreach (Player p in players)
-			ToInput(p, "Client_SetMode", (int)TouchField.FieldMode.Waiting_Continue);
+		Running = false;
+		ToInputs("Client_SetMode", (int)TouchField.FieldMode.Waiting_Continue);
 		CentralText(goals[0] == goals[1] ? "Draw!" : "Team " + (goals[0] > goals[1] ? Name(0) : Name(1)) + " wins!");
-		Finish(Enumerable.Range(0, 2).Select(t => (Name(t), players.FirstOrDefault(p => p.Team == t && p.Owner != null)?.Owner.Uuid, TeamColor(t), goals[t] + " Goals", (float)goals[t], players.Any(p => p.Team == t && p.Owner != null) && players.Where(p => p.Team == t && p.Owner != null).All(p => p.Owner.Left))).ToList());
+		Finish(Enumerable.Range(0, 2).Select(t => (Name(t), Vehicles.FirstOrDefault(p => p.Team == t && p.Owner != null)?.Owner.Uuid, TeamColor(t), goals[t] + " Goals", (float)goals[t], Vehicles.Any(p => p.Team == t && p.Owner != null) && Vehicles.Where(p => p.Team == t && p.Owner != null).All(p => p.Owner.Left))).ToList());
 	}
 
-	string Name(int team) => string.Join(" & ", players.Where(p => p.Team == team).Select(p => p.Bot ? "Bot" : p.Owner.Name).Distinct());
+	string Name(int team) => string.Join(" & ", Vehicles.Where(p => p.Team == team).Select(p => p.Bot ? "Bot" : p.Owner.Name).Distinct());
 
 	protected override void WritePrefix(BitStream s)
 	{
@@ -214,14 +182,14 @@ public class SoccerRoom : Room
 	protected override void WriteObjects(BitStream s)
 	{
 		float size = Mathf.Max(2f * W, 2f * (L + 6f)) * Scale;
-		char count = (char)(players.Count + 1);
+		char count = (char)(Vehicles.Count + 1);
 		s.Serialize(ref count);
 		Header(s, BallID, 5);
 		bool active = true;
 		s.Serialize(ref active);
 		WritePosition(s, ball, Vector2.zero, size);
 		WriteAngle(s, 0f);
-		foreach (Player p in players)
+		foreach (Player p in Vehicles)
 		{
 			Header(s, p.ID, 4);
 			s.Serialize(ref active);

@@ -1,3 +1,4 @@
+// Stand-in for the game server's tank game (part of the game-server stand-in, see GameServer.cs).
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -5,7 +6,7 @@ using UnityEngine;
 // Tank Fight on the server: the map's allowed box, walls and start points come from the client's own map prefabs
 // (LocalGameScene's builders); tanks turn to the input's direction angle and drive, shells fly straight and end at
 // walls; a hit scores for the shooter's team and the hit tank comes back after 3 s; PointLimit or the time ends the game.
-public class TankRoom : Room
+public class TankRoom : Room<TankRoom.Tank>
 {
 	public class Map
 	{
@@ -16,14 +17,10 @@ public class TankRoom : Room
 		public List<Vector2> Starts = new List<Vector2>();
 	}
 
-	class Tank
+	public class Tank : Vehicle
 	{
-		public int ID, Team, Local;
-		public GameServer.Member Owner;
-		public NetworkViewID Input;
-		public Vector2 Pos;
 		public float Angle, Target, Reload, Dead, NextBotMove;
-		public bool Active, Ready, Forward, Back, Fire, Bot;
+		public bool Active, Forward, Back, Fire;
 	}
 
 	class Shell
@@ -36,14 +33,11 @@ public class TankRoom : Room
 
 	static List<Map> maps;
 	Map map;
-	readonly List<Tank> tanks = new List<Tank>();
 	readonly List<Shell> shells = new List<Shell>();
 	// One-shot effects for the next state packet (ids of LocalGameScene's EffectsAndSounds: 0 explosion, 1 spawn particles, 3 fire sound, 4 shell explosion).
 	readonly List<(short id, Vector2 pos)> effects = new List<(short, Vector2)>();
 	int[] points;
 	int nextShell = 10;
-	bool running;
-	float textFor;
 
 	// The map prefabs built once (as assets) with the example's builders.
 	public static void LoadMaps()
@@ -73,59 +67,33 @@ public class TankRoom : Room
 		LoadMaps();
 		MapID = Mathf.Clamp(MapID, 0, maps.Count - 1);
 		map = maps[MapID];
-		int team = 0;
-		foreach (GameServer.Member m in Players)
-		{
-			for (int i = 0; i < m.LocalPlayers; i++)
-				tanks.Add(new Tank { ID = tanks.Count, Team = team, Local = i, Owner = m });
-			team++;
-		}
-		while (tanks.Count < 2)
-			tanks.Add(new Tank { ID = tanks.Count, Team = team++, Bot = true, Ready = true });
+		int team = AddPlayers();
+		while (Vehicles.Count < 2)
+			AddBot(team++);
 		points = new int[team];
 	}
 
-	Color TeamColor(Tank t) => Colors[t.Team % Colors.Length];
-
 	protected override void AddObjects(GameServer.Member m)
 	{
-		foreach (Tank t in tanks)
-			Net.RPC(m.Player, View, "Client_AddTank", t.ID, (Vector3)t.Pos, Quaternion.Euler(0f, 0f, t.Angle), V(TeamColor(t)), V(t.Local == 0 ? Color.gray : Color.white));
-		Net.RPC(m.Player, View, "Client_SetEngines", running);
-		if (!running && !Finished)
+		foreach (Tank t in Vehicles)
+			Net.RPC(m.Player, View, "Client_AddTank", t.ID, (Vector3)t.Pos, Quaternion.Euler(0f, 0f, t.Angle), V(TeamColor(t.Team)), V(t.Local == 0 ? Color.gray : Color.white));
+		Net.RPC(m.Player, View, "Client_SetEngines", Running);
+		if (!Running && !Finished)
 			Net.RPC(m.Player, View, "Client_SetCentralText", "Touch Ready!", true, true, true, 1f);
-	}
-
-	protected override void AddControls(GameServer.Member m)
-	{
-		foreach (Tank t in tanks.Where(t => t.Owner == m))
-			Net.RPC(m.Player, View, "Client_AddInputControl", t.Local, m.LocalPlayers == 2 ? t.Local * 3 : t.Local, true, V(TeamColor(t)), V(t.Local == 0 ? Color.black : Color.white), false, t.ID);
-	}
-
-	void ToInput(Tank t, string rpc, params object[] args)
-	{
-		if (t.Input != NetworkViewID.unassigned && !t.Owner.Left)
-			Net.RPC(t.Owner.Player, t.Input, rpc, args);
 	}
 
 	string Score(int team) => points[team] + " of " + Server.PointLimit;
 
-	public override void Receive(NetworkServer.Message m)
+	protected override string InputReceiverRPC => "Server_AddTankFightInputReceiver";
+
+	protected override void InputAdded(Tank t)
 	{
-		if (m.Name == "Server_AddTankFightInputReceiver")
-		{
-			Tank t = tanks.Find(x => x.Owner != null && x.Owner.Player == m.Sender && x.Local == (int)m.Args[1]);
-			if (t == null)
-				return;
-			t.Input = (NetworkViewID)m.Args[0];
-			ToInput(t, "Client_AllowToSendData");
-			ToInput(t, "SetMode", (int)(Finished ? VehicleControls.Mode.Finished : running ? VehicleControls.Mode.Play : VehicleControls.Mode.WaitReady));
-			ToInput(t, "SetClientScoreText", Score(t.Team));
-			return;
-		}
-		Tank tank = tanks.Find(x => x.Input == m.View && x.Input != NetworkViewID.unassigned && x.Owner.Player == m.Sender);
-		if (tank == null)
-			return;
+		base.InputAdded(t);
+		ToInput(t, "SetClientScoreText", Score(t.Team));
+	}
+
+	protected override void Receive(Tank tank, NetworkServer.Message m)
+	{
 		if (m.Name == "ClientClickedReady")
 			tank.Ready = true;
 		else if (m.Name == "ClientClickedFire")
@@ -140,23 +108,21 @@ public class TankRoom : Room
 
 	protected override void Update(float dt)
 	{
-		if (textFor > 0 && (textFor -= dt) <= 0)
-			CentralText("", false);
-		if (!running)
+		if (!Running)
 		{
-			if (tanks.All(t => t.Ready || t.Owner != null && t.Owner.Left))
+			if (AllReady)
 			{
-				running = true;
-				foreach (Tank t in tanks)
+				Running = true;
+				foreach (Tank t in Vehicles)
 					Spawn(t);
 				ToAll("Client_SetEngines", true);
 				CentralText("Go!");
-				textFor = 1.5f;
+				TextFor = 1.5f;
 			}
 			return;
 		}
 		TimeLeft -= dt;
-		foreach (Tank t in tanks)
+		foreach (Tank t in Vehicles)
 		{
 			if (!t.Active)
 			{
@@ -178,7 +144,7 @@ public class TankRoom : Room
 				Shell s = new Shell { ID = nextShell, Owner = t, Pos = t.Pos + dir * 6f, Vel = dir * 50f };
 				nextShell = nextShell >= 250 ? 10 : nextShell + 1;
 				shells.Add(s);
-				ToAll("Client_AddShell", s.ID, (Vector3)s.Pos, V(TeamColor(t)));
+				ToAll("Client_AddShell", s.ID, (Vector3)s.Pos, V(TeamColor(t.Team)));
 				effects.Add((3, t.Pos));
 				if (!t.Bot)
 					ToInput(t, "SetClientReloadTime", TankPhysics.ReloadTime);
@@ -189,7 +155,7 @@ public class TankRoom : Room
 		{
 			s.Pos += s.Vel * dt;
 			s.Age += dt;
-			Tank hit = tanks.Find(t => t.Active && t != s.Owner && (t.Pos - s.Pos).magnitude < 4f);
+			Tank hit = Vehicles.Find(t => t.Active && t != s.Owner && (t.Pos - s.Pos).magnitude < 4f);
 			if (hit == null && s.Age < 4f && !Blocked(s.Pos, 0.5f))
 				continue;
 			shells.Remove(s);
@@ -200,7 +166,7 @@ public class TankRoom : Room
 			hit.Active = false;
 			hit.Dead = 3f;
 			points[s.Owner.Team] += hit.Team == s.Owner.Team ? -1 : 1;
-			foreach (Tank t in tanks.Where(t => t.Team == s.Owner.Team))
+			foreach (Tank t in Vehicles.Where(t => t.Team == s.Owner.Team))
 				ToInput(t, "SetClientScoreText", Score(t.Team));
 		}
 		if (points.Max() >= Server.PointLimit || TimeLeft <= 0)
@@ -209,7 +175,7 @@ public class TankRoom : Room
 
 	void Bot(Tank t, float dt)
 	{
-		Tank enemy = tanks.Where(x => x.Active && x.Team != t.Team).OrderBy(x => (x.Pos - t.Pos).sqrMagnitude).FirstOrDefault();
+		Tank enemy = Vehicles.Where(x => x.Active && x.Team != t.Team).OrderBy(x => (x.Pos - t.Pos).sqrMagnitude).FirstOrDefault();
 		if ((t.NextBotMove -= dt) <= 0)
 		{
 			t.NextBotMove = 1f + Rnd() * 2f;
@@ -230,13 +196,13 @@ public class TankRoom : Room
 	void Move(Tank t, Vector2 d)
 	{
 		foreach (Vector2 step in new[] { new Vector2(d.x, 0f), new Vector2(0f, d.y) })
-			if (!Blocked(t.Pos + step, 3.5f) && !tanks.Any(o => o != t && o.Active && (o.Pos - t.Pos - step).magnitude < 7f))
+			if (!Blocked(t.Pos + step, 3.5f) && !Vehicles.Any(o => o != t && o.Active && (o.Pos - t.Pos - step).magnitude < 7f))
 				t.Pos += step;
 	}
 
 	void Spawn(Tank t)
 	{
-		List<Vector2> free = map.Starts.Where(p => tanks.All(o => o == t || !o.Active || (o.Pos - p).magnitude > 30f)).ToList();
+		List<Vector2> free = map.Starts.Where(p => Vehicles.All(o => o == t || !o.Active || (o.Pos - p).magnitude > 30f)).ToList();
 		t.Pos = (free.Count > 0 ? free : map.Starts)[rng.Next(free.Count > 0 ? free.Count : map.Starts.Count)];
 		Vector2 toCentre = map.Center - t.Pos;
 		t.Angle = t.Target = Mathf.Atan2(-toCentre.x, toCentre.y) * Mathf.Rad2Deg;
@@ -249,23 +215,20 @@ public class TankRoom : Room
 
 	void End()
 	{
-		running = false;
-		foreach (Tank t in tanks)
-			ToInput(t, "SetMode", (int)VehicleControls.Mode.Finished);
+		Running = false;
+		ToInputs("SetMode", (int)VehicleControls.Mode.Finished);
 		ToAll("Client_SetEngines", false);
 		int best = points.Max();
-		List<Tank> heads = tanks.Where(t => t.Local == 0).ToList();
-		CentralText(points.Count(p => p == best) > 1 ? "Draw!" : Name(heads.First(t => points[t.Team] == best)) + " wins!");
-		Finish(heads.Select(t => (Name(t), t.Owner?.Uuid, TeamColor(t), points[t.Team] + " Hits", (float)points[t.Team], t.Owner != null && t.Owner.Left)).ToList());
+		List<Tank> heads = Vehicles.Where(t => t.Local == 0).ToList();
+		CentralText(points.Count(p => p == best) > 1 ? "Draw!" : heads.First(t => points[t.Team] == best).Name + " wins!");
+		Finish(heads.Select(t => (t.Name, t.Owner?.Uuid, TeamColor(t.Team), points[t.Team] + " Hits", (float)points[t.Team], t.Left)).ToList());
 	}
 
 	protected override void Sent() => effects.Clear();
 
-	static string Name(Tank t) => t.Bot ? "Bot " + t.ID : t.Owner.Name;
-
 	protected override void WriteObjects(BitStream s)
 	{
-		char count = (char)(tanks.Count + shells.Count + effects.Count);
+		char count = (char)(Vehicles.Count + shells.Count + effects.Count);
 		s.Serialize(ref count);
 		foreach ((short id, Vector2 pos) e in effects)
 		{
@@ -280,7 +243,7 @@ public class TankRoom : Room
 			s.Serialize(ref pitch);
 			s.Serialize(ref ttl);
 		}
-		foreach (Tank t in tanks)
+		foreach (Tank t in Vehicles)
 		{
 			Header(s, t.ID, 3);
 			bool active = t.Active;
