@@ -53,7 +53,6 @@ namespace UnityEngine
 			Time.delta = deltaTime * Time.timeScale;
 			Time.real += deltaTime;
 			Time.now += Time.delta;
-			Network.Pump();
 			Time.inFixed = true;
 			while (Time.fixedNow + Time.fixedDeltaTime <= Time.now + 1e-7)
 			{
@@ -62,6 +61,7 @@ namespace UnityEngine
 				Each("FixedUpdate");
 			}
 			Time.inFixed = false;
+			Network.Pump();
 			StartAll();
 			Each("Update");
 			ResumeRoutines();
