@@ -41,6 +41,27 @@ public class OnlineGameTests : IDisposable
 	}
 
 	[Fact]
+	public void WatcherWhoseCodeFailsGoesBackToTheMenu()
+	{
+		Scenes.Register();
+		ClientGameScene.Watcher = true;
+		GARTANEX_WatchingClient.WatchingClientCode = "127.0.0.1;no port";
+		try
+		{
+			Commands c = new Commands();
+			Assert.Contains("Waiting for Connection", c.Start("ClientGameScene"));
+			c.Execute("wait 15");
+			Assert.Equal("OnlineGameSetup", Application.loadedLevelName);
+			Assert.Contains("Could not connect to Server", Screen());
+		}
+		finally
+		{
+			ClientGameScene.Watcher = false;
+			GARTANEX_WatchingClient.WatchingClientCode = string.Empty;
+		}
+	}
+
+	[Fact]
 	public void OnlineTankGamePlaysToTheResultsAndReportsTheRanking()
 	{
 		TankRoom.LoadMaps();

@@ -106,4 +106,19 @@ public class OnlineMenuTests : IDisposable
 		c.Execute("tap Dialog_ClearRankings/ClearRankings");
 		RunUntil(() => server.Rankings[MainServer.Key("Europe", "Soccer")].Count == 29);
 	}
+
+	// The server goes away while the ranking page is open; the next page never arrives.
+	[Fact]
+	public void RankingPageGivesUpWithoutAReply()
+	{
+		ToGameSelection("Players1", "Team");
+		c.Execute("tap TankGameButton");
+		c.Execute("tap Dialog_TankSetup/RankingButton");
+		RunUntil(() => Text("Dialog_RankingPage/ServerInfo") == "Europe: 0 teams");
+		server.Stop();
+		c.Execute("wait 0.2");
+		c.Execute("tap Down");
+		c.Execute("wait 11");
+		Assert.Equal("Could not connect to Server! Are you connected to the Internet?", Text("Dialog_Error/ErrorText"));
+	}
 }

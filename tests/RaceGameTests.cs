@@ -68,4 +68,16 @@ public class RaceGameTests : IDisposable
 		float first = float.Parse(Text("Scores/Score1"), CultureInfo.InvariantCulture), second = float.Parse(Text("Scores/Score2"), CultureInfo.InvariantCulture);
 		Assert.InRange(first, 8f, second);
 	}
+
+	// A track so short that neighbouring entries of its length table differ by less than 0.01.
+	[Fact]
+	public void AShortTrackMapsLengthsBackToParameters()
+	{
+		RageSpline rs = new GameObject("TrackSpline").AddComponent<RageSpline>();
+		foreach (Vector2 p in new[] { new Vector2(0f, 0f), new Vector2(0.05f, 0f), new Vector2(0.05f, 0.05f), new Vector2(0f, 0.05f) })
+			rs.spline.points.Add(p);
+		TrackSpline track = rs.gameObject.AddComponent<TrackSpline>();
+		PlayerLoop.RunFrame(Commands.FrameTime);
+		Assert.InRange(track.GetParameterFromLength(track.GetLengthFromParameter(0.5f)), 0.4f, 0.6f);  // to within the table's steps
+	}
 }

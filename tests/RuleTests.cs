@@ -108,6 +108,23 @@ public class RuleTests : IDisposable
 		Assert.Equal(new[] { 0, 1, 2, 3, 4, 5, 6, 7 }, p);  // each start place once
 	}
 
+	// A screen region below a small one at its top; an object beside the small region is pulled in until it
+	// touches the region its ray toward the centre hits, whatever the region it misses.
+	[Fact]
+	public void CameraFitterShrinksTheScaleToTheNearestRegionHit()
+	{
+		Transform outside = new GameObject("Outside").transform, inside = new GameObject("Inside").transform;
+		outside.position = new Vector3(4f, 6f, 0f);
+		inside.position = new Vector3(-4f, -6f, 0f);
+		var fitter = new CameraFitter(new[] { new Bounds(Vector3.zero, new Vector3(10f, 10f, 0f)), new Bounds(new Vector3(0f, 8f, 0f), new Vector3(2f, 2f, 0f)) },
+			new HashSet<Transform> { outside, inside });
+		Vector3 pos = Vector3.one;
+		float scale = 0f;
+		fitter.GetRecommendedCamPos(ref pos, ref scale);
+		Near(Vector3.zero, pos);
+		Assert.Equal(0.5f, scale, 3);  // 7/6 to fit the height, times 3/7 of the ray left outside
+	}
+
 	[Fact]
 	public void ResultsShareTiedPlacesAndRankDisconnectsLast()
 	{
@@ -247,5 +264,15 @@ public class RuleTests : IDisposable
 		Assert.Equal("ResetRankings", second.MessageName);
 		Assert.Null(second.Data);
 		Assert.Equal(wire.Length, reader.BaseStream.Position);
+
+		// The asynchronous calls scramble and descramble as the plain ones do.
+		byte[] bytes = plain.ToArray(), back = new byte[bytes.Length];
+		var asyncWire = new MemoryStream();
+		Stream output = Crypt(42424242, asyncWire);
+		output.EndWrite(output.BeginWrite(bytes, 0, bytes.Length, null, null));
+		Assert.Equal(wire.ToArray()[..bytes.Length], asyncWire.ToArray());
+		Stream input = Crypt(42424242, new MemoryStream(asyncWire.ToArray()));
+		Assert.Equal(bytes.Length, input.EndRead(input.BeginRead(back, 0, back.Length, null, null)));
+		Assert.Equal(bytes, back);
 	}
 }

@@ -18,6 +18,22 @@ public class SoccerGameTests
 		PlayerLoop.Run(0.6f, 0.02f);
 	}
 
+	// The crowd of an online game that starts well after launch, its game start arriving before the first frame.
+	[Fact]
+	public void CrowdSoundStepsTowardItsTargetsAfterALateStart()
+	{
+		PlayerLoop.Reset();
+		PlayerPrefs.FilePath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "soccer-test-prefs");
+		PlayerLoop.Run(30f, 0.5f);
+		SoccerSoundControl sound = new GameObject("SoccerSoundControl").AddComponent<SoccerSoundControl>();
+		sound.AudienceLoop = sound.gameObject.AddComponent<AudioSource>();
+		sound.StartWhistle = new AudioClip();
+		sound.StartGame();
+		PlayerLoop.Run(0.5f, 0.02f);
+		Assert.InRange(sound.AudienceLoop.pitch, 0.9f, 1.1f);
+		Assert.InRange(sound.AudienceLoop.volume, 0.01f, 0.1f);
+	}
+
 	// Two players, big goals: both touch to start, blue steps aside, red pushes the ball into blue's goal.
 	[Fact]
 	public void RedPushesTheBallIntoBluesGoal()

@@ -377,11 +377,13 @@ public class A42GameResultHelper
 	private void SetGameResultsPlace(int posid, string place, string name, string resulttext, string rankingtext, string disconnected, Color c)
 	{
 		
-		// The local results board is filled only when there is no output sync.
+		// The local results board is filled only when there is no output sync; else the clients' boards are.
 		if (outputSync == null)
 		{
 			Singleton<GameResults>.Instance.SetPlace(posid, place,  name,  resulttext,  rankingtext,  disconnected, c);
 		}
+		else
+			outputSync.GetComponent<NetworkView>().RPC("RPC_SetScorePlaceText", RPCMode.Others, posid, place, name, resulttext, rankingtext, disconnected, new Vector3(c.r, c.g, c.b));
 		
 	}
 	
@@ -394,6 +396,8 @@ public class A42GameResultHelper
 		{		
 			Singleton<GameResults>.Instance.StartMoveToFinalPosition();
 		}
+		else
+			outputSync.GetComponent<NetworkView>().RPC("Client_StartMoveResultsToFinalPosition", RPCMode.Others);
 		
 		
 	}

@@ -131,8 +131,8 @@ public class CameraFitter
 						foreach(var screen in ScreenBounds)
 						{
 							float screen_len = ray_len;
-							screen.IntersectRay(sRay,out screen_len);
-							ray_len_shortest = UnityEngine.Mathf.Min(ray_len_shortest , screen_len);
+							if(screen.IntersectRay(sRay,out screen_len))
+								ray_len_shortest = UnityEngine.Mathf.Min(ray_len_shortest , screen_len);
 							sci++;
 						}
 						// Shrinks the scale by the part of the ray lying outside every region,

@@ -74,22 +74,22 @@ internal class EncryptStream : Stream {
 		if (!CanRead) {
 			throw new NotSupportedException();
 		}
-		return stream.BeginRead(buffer, offset, count, callback, state);
+		return base.BeginRead(buffer, offset, count, callback, state);
 	}
 	
 	public override int EndRead(IAsyncResult asyncResult) {
-		return stream.EndRead(asyncResult);
+		return base.EndRead(asyncResult);
 	}
 	
 	public override IAsyncResult BeginWrite(byte[] buffer, int offset, int count, AsyncCallback callback, object state) {
 		if (!CanWrite) {
 			throw new NotSupportedException();
 		}
-		return stream.BeginWrite(buffer, offset, count, callback, state);
+		return base.BeginWrite(buffer, offset, count, callback, state);
 	}
 	
 	public override void EndWrite(IAsyncResult asyncResult) {
-		stream.EndWrite(asyncResult);
+		base.EndWrite(asyncResult);
 	}
 	
 	public override void Flush() {

@@ -191,9 +191,9 @@ public class GARTANEX_Client : Singleton<GARTANEX_Client> {
 	void Update () {
         TwoPlayerFunSettings.UpdateRateTime();
 
-        // A watcher gets no disconnect timeout from this reset alone; its disconnecttime still
-        // grows below while unconnected.
-        if (GARTANEX_WatchingClient.IsThereInstance())
+        // A watcher whose code checks out gets no disconnect timeout; one whose code failed never
+        // connects and times out below like any client.
+        if (GARTANEX_WatchingClient.IsThereInstance() && GARTANEX_WatchingClient.Instance.IsCodeOK())
         {
             disconnecttime = 0;
         }

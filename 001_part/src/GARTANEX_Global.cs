@@ -61,7 +61,9 @@ public class GARTANEX_Global : MonoBehaviour {
 		string adUnitId = isTestMode ? TestInterstitialADID:interstialAdUnitID ;
 
 		Debug.Log("Requesting Interstitial");
-		// Initialize an InterstitialAd.
+		// Initialize an InterstitialAd; the one it replaces is released first.
+		if (interstitial != null)
+			interstitial.Destroy();
 		interstitial = new InterstitialAd(adUnitId);
 		// Each ad is single use, so closing it immediately requests the next one.
 		interstitial.OnAdClosed += (a,b) => RequestInterstitial();

@@ -27,7 +27,7 @@ public class RankingPage : MonoBehaviour
 		if(entries == null)
 			entries = GetComponentsInChildren<RankingEntry>();
 		// Sorted top to bottom by world y, so index order matches screen order.
-		Array.Sort(entries, (e1,e2) => (Mathf.RoundToInt(Mathf.Sign(e2.transform.position.y - e1.transform.position.y))));
+		Array.Sort(entries, (e1,e2) => e2.transform.position.y.CompareTo(e1.transform.position.y));
 		Clear();
 	}
 
@@ -124,10 +124,9 @@ public class RankingPage : MonoBehaviour
 	void Update()
 	{
 		ClientMainServerConnection csci = ClientMainServerConnection.Instance;
-		if(csci != null)
+		Dictionary<string, object> response = (csci != null ? csci.GetLastRankingResponse() : null);
+		if(response != null)
 		{
-			Dictionary<string, object> response = csci.GetLastRankingResponse();
-			if(response != null)
 			{
            	 	GARTANEX_Global.TryShowInterstitial();
 				waitingForResponse = false;

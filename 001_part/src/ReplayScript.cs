@@ -65,10 +65,11 @@ public class ReplayScript : MonoBehaviour
 		// Dictionary.Add throws if the same transform is added twice.
 		mRecords.Add(t, new TransformData[MaxFrameCount]);
 		
-		for (int i = 0; i < t.childCount; i++)
-		{
-			AddTransform(t.GetChild(i),true);	
-		}
+		if (addchildren)
+			for (int i = 0; i < t.childCount; i++)
+			{
+				AddTransform(t.GetChild(i),true);	
+			}
 	}
 	
 	public void StartReplay()

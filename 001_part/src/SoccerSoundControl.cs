@@ -41,7 +41,7 @@ public class SoccerSoundControl : Singleton<SoccerSoundControl>
 		afterGoalMode = false;
 		
 		realStartTime = Time.realtimeSinceStartup;
-		LastUpdateTime = realStartTime;
+		LastUpdateTime = 0f;
 		
 		if (!TwoPlayerFunSettings.GetSoundOn())
 		{

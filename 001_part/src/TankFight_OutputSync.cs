@@ -88,7 +88,7 @@ public class TankFight_OutputSync : A42Game_OuputSync {
 		if (Client_ID2ObjectData.ContainsKey (tankid)) {
 			TankPhysics tphysics = Client_ID2ObjectData [tankid].gameObject.GetComponent <TankPhysics>();
 			tphysics.ControllerInput = cinput;
-			controls.DirectionControlAngle = (float)rotation;
+			controls.DirectionControlAngle = rotation * Mathf.Rad2Deg;
 			// Converts 2.8 rad/s and 20 rad/s² into degrees.
 			controls.DirectionControlMaxAngleVelocity = 2.8f * 180.0f / (float)System.Math.PI;
 			controls.DirectionControlAcceleration = 20.0f * 180.0f / (float)System.Math.PI;

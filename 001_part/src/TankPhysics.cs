@@ -160,7 +160,7 @@ public class TankPhysics : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if (TwoPlayerFunSettings.GetSoundOn())
+        if (TwoPlayerFunSettings.GetSoundOn() && !Network.isServer)
         {
             if (enginesOn != GetComponent<AudioSource>().isPlaying)
             {

@@ -73,6 +73,8 @@ public class TankShell : MonoBehaviour
 
 	private bool isClientGame;
 
+	private bool exploded;
+
 	public bool IsClientGame()
 	{
 		return isClientGame;
@@ -180,8 +182,13 @@ public class TankShell : MonoBehaviour
 
 	void DoExplosion( bool sound )
 	{
+		// Both shells' handlers fire for one contact and Destroy is deferred, so explode once.
+		if( exploded )
+			return;
+		exploded = true;
 		// Effects are spawned through the game before Destroy so they outlive the shell.
-		Owner.GetGame().InstantiateEffect(transform.position, ShellExplosion,   0.4f, 0.0f);
+		if( sound )
+			Owner.GetGame().InstantiateEffect(transform.position, ShellExplosion,   0.4f, 0.0f);
 		Owner.GetGame().InstantiateEffect(transform.position, ExplosionPrefab, 1.0f, 2.0f);
 
 		Destroy (gameObject);

@@ -130,7 +130,7 @@ public class TrackSpline : MonoBehaviour
 		
 		if (dist < 0.01)
 		{
-			t = parameterToLength[s];
+			t = s / ((float)Precision - 1);
 		} else
 		{
 		float pparam = s / ((float)Precision - 1);

@@ -126,7 +126,7 @@ public class TwoPlayerFunGlobal
 		// Plays as pure 2D sound, so position has no audible effect here.
 		am.spatialBlend=0.0f;
 		
-		am.volume=Mathf.Clamp01(volume);
+		am.volume=Mathf.Clamp01(volume) * volmul;
 		am.loop=false;
 		am.Play();
 		

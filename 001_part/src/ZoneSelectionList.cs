@@ -32,7 +32,7 @@ public class ZoneSelectionList : MonoBehaviour {
 
         // Sorts by descending y, so buttons[0] is the topmost. The comparer only ever returns -1,
         // 0 or 1.
-        Array.Sort(buttons, (e1, e2) => Mathf.RoundToInt(Mathf.Sign((e2.transform.position).y - e1.transform.position.y)));
+        Array.Sort(buttons, (e1, e2) => e2.transform.position.y.CompareTo(e1.transform.position.y));
         foreach(ZoneButton b in buttons) {
             UIButtonMessage buttonmessage = b.GetComponent<UIButtonMessage>();
             // Routes button clicks to OnZoneButtonPressed on this object.

@@ -60,5 +60,10 @@ namespace GoogleMobileAds.Api
 		{
 			Debug.Log("[Ads] Show " + adUnitId + " (nothing loaded)");
 		}
+
+		public void Destroy()
+		{
+			Debug.Log("[Ads] Destroy " + adUnitId);
+		}
 	}
 }
