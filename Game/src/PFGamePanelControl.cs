@@ -1,125 +1,120 @@
 using UnityEngine;
 
 /// <summary>
-/// Base for per-game setup panels: purchase checks, list visibility and persisted list selections.
+/// Base for per-game menu panels; subclasses supply the game names and purchase rule, this class
+/// handles list persistence and paid-item marking.
 /// </summary>
-public abstract class PFGamePanelControl<T> : Singleton<T> where T : MonoBehaviour
+public abstract class PFGamePanelControl : MonoBehaviour
 {
-	public bool IsBought()
+   
+   public abstract void UpdateButtonsAndLists();
+   public abstract bool NeedToBuy();
+   public abstract string GetInternalGameName(); // used to identify selection
+   public abstract string GetDisplayedGameName();
+	
+	
+   public bool IsBought()
+   {
+      return TwoPlayerFunSettings.GetFullVersion();
+   }
+   
+   /// <summary>
+   /// Maps the list's selected identifier "2", "3", "4" or "Teams" to a mode; any other identifier
+   /// falls back to Two.
+   /// </summary>
+   public TwoPlayerFunSettings.PlayerFunMode GetGameMode( ASSingleSelectList playerslist )
 	{
-		return TwoPlayerFunSettings.GetFullVersion();
-	}
-	/// <summary>
-	/// Unknown identifiers fall back to the two-player mode.
-	/// </summary>
-	public TwoPlayerFunSettings.PlayerFunMode GetGameMode(ASSingleSelectList playerslist)
-	{
-		string identifier = playerslist.GetSelectedIdentifier();
-		if(identifier == "2")
+		string pm = playerslist.GetSelectedIdentifier() ;					
+		if ( pm == "2" )
+		{
 			return TwoPlayerFunSettings.PlayerFunMode.Two;
-		if(identifier == "3")
+		}
+		if ( pm == "3" )
+		{
 			return TwoPlayerFunSettings.PlayerFunMode.Three;
-		if(identifier == "4")
+		}
+
+		if ( pm == "4" )
+		{			
 			return TwoPlayerFunSettings.PlayerFunMode.Four;
-		if(identifier == "Teams")
+		}
+		
+
+		if ( pm == "Teams" )
+		{
 			return TwoPlayerFunSettings.PlayerFunMode.Teams;
-		return TwoPlayerFunSettings.PlayerFunMode.Two;
-	}
-	/// <summary>
-	/// Elements without a PFPurchasableItem count as free.
-	/// </summary>
-	public bool IsPaidOnlySelected(ASSingleSelectList list)
-	{
-		ASListElement e = list.GetSelected();
-		PFPurchasableItem item = e.GetComponent<PFPurchasableItem>();
-		if(item == null)
-			return false;
-		if(!OnlineSetupControl.IsOfflineGame)
-			return item.NeedToPay_OnlineGame;
-		else
-			return item.NeedToPay_LocalGame;
-	}
-	public void LoadSelectedListElement(ASSingleSelectList l, string defaultid = "")
-	{
-		// Key is per game and list object, and online variants have their own game name, so
-		// selections persist separately.
-		string listname = GetInternalGameName()+"_"+l.gameObject.name;
-		string targetid = TwoPlayerFunSettings.GetPFListIdentifier(listname, defaultid);
-		l.SetSelected(targetid);
-		// Falls back to the first active element when the stored id is missing, hidden or still
-		// unpaid; null if none is active.
-		if(l.GetSelected() == null ||!l.GetSelected().gameObject.activeSelf ||
-		   l.GetSelected ().GetComponent<PFPurchasableItem>().GetNeedToPay())
-		{
-			ASListElement select = null;
-			foreach(ASListElement e in l.GetElements())
-			{
-				if(e.gameObject.activeSelf)
-				{
-					select = e;
-					break;
-				}
-			}
-			l.OnListSelect(select);
 		}
+ 		return TwoPlayerFunSettings.PlayerFunMode.Two; // should never happen			
 	}
-	public void StoreSelectedListElement(ASSingleSelectList l)
-	{
-		string lname = l.gameObject.name;;
-		TwoPlayerFunSettings.SetPFListIdentifier(GetInternalGameName()+"_"+lname,l.GetSelectedIdentifier());
-	}
-	public void UpdateList(ASSingleSelectList list)
-	{
-		// Update the state of one list
-		bool boughtgame = IsBought ();
+
+   /// <summary>
+   /// Items without a PFPurchasableItem component count as free.
+   /// </summary>
+   public bool IsPaidOnlySelected( ASSingleSelectList list ) {
+	   
+	
+	    ASListElement el = list.GetSelected();
 		
-		bool localgame = OnlineSetupControl.IsOfflineGame;
-		foreach(ASListElement item in list.GetElements())
+	    PFPurchasableItem pfitem = el.gameObject.GetComponent<PFPurchasableItem>();
+		if ( pfitem == null )
 		{
-			PFPurchasableItem p = item.GetComponent<PFPurchasableItem>();
-			if(localgame) 
-			{
-				// Visibility depends on mode; this dereference runs before the null check below.
-				item.gameObject.SetActive(p.Show_Local);
-			}
-			else
-			{
-				item.gameObject.SetActive(p.Show_Online);
-			}
-			if(p != null)
-			{
-				p.SetPurchased(boughtgame);
-			}
+		    return false;
 		}
-		
-		// Scroll views are reset because hiding elements changes the content extent.
-		UIDraggablePanel[] panels = list.gameObject.GetComponentsInChildren<UIDraggablePanel>();
-		
-		foreach(UIDraggablePanel panel in panels)
-		{
-			panel.ResetPosition();
-		}
+		return pfitem.GetNeedToPay();
 	}
-	public abstract void UpdateButtonsAndLists();
-	public abstract bool NeedToBuy();
-	public abstract string GetInternalGameName();
-	public abstract string GetDisplayedGameName();
-	/// <summary>
-	/// Returns true only when it opened the full-version purchase; false means the caller may
-	/// proceed.
-	/// </summary>
-	public bool StartBuyDialogIfNeeded()
-	{
-		bool boughtgame = IsBought();
-		// Do not Show buy button if already bought
-		if(boughtgame || !NeedToBuy())
-			return false;		
-		
-		if(NeedToBuy())
-		{
-			MainMenu.Instance.PurchaseFullVersion();
-			return true;
-		}
-		return false;
-	}
+	
+   public void LoadSelectedListElement(ASSingleSelectList l, string defaultid = "" ) {
+      // Key is internal game name plus list object name, e.g. "Soccer_Players", so each game
+      // remembers its own lists; renaming either loses the stored choice.
+      string settingid = GetInternalGameName() +"_"+l.gameObject.name;
+      string id = TwoPlayerFunSettings.GetPFListIdentifier(settingid , defaultid);
+       l.SetSelected(id);
+    }
+	
+   public void StoreSelectedListElement(ASSingleSelectList l) {
+      string elname = l.gameObject.name;
+      TwoPlayerFunSettings.SetPFListIdentifier(GetInternalGameName()+"_"+elname , l.GetSelectedIdentifier());
+   }
+   
+   public void UpdateList(ASSingleSelectList list)
+   {      
+      // Every purchasable item gets the same bought flag, so all paid options unlock together.
+      bool bought = IsBought();
+      
+      foreach( ASListElement el in list.GetElements() )
+      {
+         PFPurchasableItem pfitem = el.gameObject.GetComponent<PFPurchasableItem>();
+		 
+         if ( pfitem != null )
+		 {
+		   
+            pfitem.SetPurchased(bought);
+		 }
+      }
+   }
+   
+   /// <summary>
+   /// Returns true only when the purchase was opened, meaning the caller should not start the game.
+   /// </summary>
+   public bool StartBuyDialogIfNeeded()
+   {
+      bool bought = IsBought();
+      
+      if ( bought || !NeedToBuy() )
+      {
+         return false;
+      }
+      
+      
+      
+      if ( NeedToBuy() )
+      {
+         Singleton<MainMenu>.Instance.PurchaseFullVersion();
+		 
+		 
+         return true;
+      }
+      return false;
+   }
+   
 }
