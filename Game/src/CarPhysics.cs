@@ -43,7 +43,7 @@ public class CarPhysics : MonoBehaviour
 
 	private void Start()
 	{
-		this.timeSinceLastCrashSound = 0.7f;
+		this.timeSinceLastCrashSound = MinCrashSoundTimeDelta;
 		this.UpdateSounds();
 		this.CurrentRound = -1;
 		this.ControlsOn = false;
@@ -54,9 +54,7 @@ public class CarPhysics : MonoBehaviour
 			Singleton<TwoPlayerFunCamera>.Instance.AddVisibleObject(this.VisiblePoint);
 		}
 		this.meshRenderer.material.color = this.MainColor;
-		RageSpline[] componentsInChildren = this.TeamColorCodeObject.GetComponentsInChildren<RageSpline>();
-		RageSpline[] array = componentsInChildren;
-		foreach (RageSpline rageSpline in array)
+		foreach (RageSpline rageSpline in this.TeamColorCodeObject.GetComponentsInChildren<RageSpline>())
 		{
 			rageSpline.outlineColor1 = this.TeamColor;
 			rageSpline.RefreshMesh(false, false, false);
@@ -109,10 +107,10 @@ public class CarPhysics : MonoBehaviour
 			return;
 		}
 		this.UpdateSounds();
-		// The car's forward axis is local +Y; fvector is that axis turned 90° and is the sideways
+		// The car's forward axis is local +Y; sideways is that axis turned 90° and is the
 		// direction used for grip.
-		Microsoft.Xna.Framework.FVector2 a = FSHelper.Vector3ToFVector2(base.transform.rotation * new Vector3(0f, 1f, 0f));
-		Microsoft.Xna.Framework.FVector2 fvector = new Microsoft.Xna.Framework.FVector2(-a.Y, a.X);
+		Microsoft.Xna.Framework.FVector2 forward = FSHelper.Vector3ToFVector2(base.transform.rotation * new Vector3(0f, 1f, 0f));
+		Microsoft.Xna.Framework.FVector2 sideways = new Microsoft.Xna.Framework.FVector2(-forward.Y, forward.X);
 		FSBody body = base.GetComponent<FSBodyComponent>().body;
 		if (!this.ControlsOn)
 		{
@@ -120,38 +118,38 @@ public class CarPhysics : MonoBehaviour
 			// removes sideways slide.
 			body.LinearDamping = 1.9f;
 			Microsoft.Xna.Framework.FVector2 linearVelocity = body.LinearVelocity;
-			float num = Microsoft.Xna.Framework.FVector2.Dot(body.LinearVelocity, fvector);
+			float sidewaysSpeed = Microsoft.Xna.Framework.FVector2.Dot(body.LinearVelocity, sideways);
 			// Removes a share of sideways velocity each step; for example, adhesion 10 at dt 0.02
 			// removes 20% of it.
-			linearVelocity -= num * fvector * Time.fixedDeltaTime * this.Game.GetTireAdhesion();
+			linearVelocity -= sidewaysSpeed * sideways * Time.fixedDeltaTime * this.Game.GetTireAdhesion();
 			body.LinearVelocity = linearVelocity;
 			return;
 		}
 		base.GetComponent<FSBodyComponent>().body.LinearDamping = 0f;
 		this.engineOnTime += Time.fixedDeltaTime;
-		bool flag = false;
-		float num2 = (!(this.Game != null)) ? 3.5f : this.Game.GetMaxSteerSpeed();
+		bool steering = false;
+		float steerSpeed = (!(this.Game != null)) ? 3.5f : this.Game.GetMaxSteerSpeed();
 		// Steering stays locked for the first 0.7 s after the engine starts or the car is
 		// respawned.
 		if (this.engineOnTime < 0.7f)
 		{
-			num2 = 0f;
+			steerSpeed = 0f;
 		}
-		bool flag2 = false;
-		bool flag3 = false;
+		bool steerLeft = false;
+		bool steerRight = false;
 		if (this.Controller != null)
 		{
 			if (this.Controller.IsLocal())
 			{
-				flag2 = this.Controller.leftTouched;
+				steerLeft = this.Controller.leftTouched;
 				if (this.PlayerID == 0)
 				{
-					flag2 |= Input.GetKey(KeyCode.LeftArrow);
+					steerLeft |= Input.GetKey(KeyCode.LeftArrow);
 				}
-				flag3 = this.Controller.rightTouched;
+				steerRight = this.Controller.rightTouched;
 				if (this.PlayerID == 0)
 				{
-					flag3 |= Input.GetKey(KeyCode.RightArrow);
+					steerRight |= Input.GetKey(KeyCode.RightArrow);
 				}
 			}
 			else
@@ -160,51 +158,51 @@ public class CarPhysics : MonoBehaviour
 				float z = base.transform.rotation.eulerAngles.z;
 				// The heading error is wrapped into [-180, 180]; for example, target 10° from
 				// current 350° gives -340°, then +20°.
-				float num3 = directionControlAngle - z;
-				if (num3 > 180f)
+				float angleError = directionControlAngle - z;
+				if (angleError > 180f)
 				{
-					num3 -= 360f;
+					angleError -= 360f;
 				}
-				if (num3 < -180f)
+				if (angleError < -180f)
 				{
-					num3 += 360f;
+					angleError += 360f;
 				}
 				// This is the turn rate in rad/s needed to close the error in one step. Below
 				// twice the maximum, 20% of it is used so the car eases onto the target instead of
 				// overshooting.
-				float num4 = Mathf.Abs(num3) * 0.0174532924f / Time.fixedDeltaTime;
-				if (num4 < num2 * 2f)
+				float neededTurnRate = Mathf.Abs(angleError) * Mathf.Deg2Rad / Time.fixedDeltaTime;
+				if (neededTurnRate < steerSpeed * 2f)
 				{
-					num2 = num4 * 0.2f;
+					steerSpeed = neededTurnRate * 0.2f;
 				}
 				// A 0.5° dead zone stops left/right flicker around the target.
-				if (num3 > 0.5f)
+				if (angleError > 0.5f)
 				{
-					flag2 = true;
+					steerLeft = true;
 				}
-				else if (num3 < -0.5f)
+				else if (angleError < -0.5f)
 				{
-					flag3 = true;
+					steerRight = true;
 				}
 			}
 		}
-		float num5 = 0f;
-		if (flag2)
+		float targetAngularVelocity = 0f;
+		if (steerLeft)
 		{
-			flag = true;
-			num5 = num2;
+			steering = true;
+			targetAngularVelocity = steerSpeed;
 		}
-		else if (flag3)
+		else if (steerRight)
 		{
-			flag = true;
-			num5 = -num2;
+			steering = true;
+			targetAngularVelocity = -steerSpeed;
 		}
 		float angularVelocity = body.AngularVelocity;
 		// Each step moves the turn rate by five times its error, clamped to 0.05–0.6 rad/s.
-		float num6 = Mathf.Clamp(Mathf.Abs(angularVelocity - num5) * 5f, 0.05f, 0.6f);
-		body.AngularVelocity = Mathf.MoveTowards(angularVelocity, num5, num6);
-		bool flag4 = this.Game.GetTrack().IsOnTrack(this);
-		if (flag4)
+		float turnRateStep = Mathf.Clamp(Mathf.Abs(angularVelocity - targetAngularVelocity) * 5f, 0.05f, 0.6f);
+		body.AngularVelocity = Mathf.MoveTowards(angularVelocity, targetAngularVelocity, turnRateStep);
+		bool onTrack = this.Game.GetTrack().IsOnTrack(this);
+		if (onTrack)
 		{
 			base.gameObject.GetComponent<FSBodyComponent>().body.LinearDamping = 0.1f;
 		}
@@ -214,37 +212,36 @@ public class CarPhysics : MonoBehaviour
 		}
 		// Thrust ramps up over about 3.3 s after the engine starts (0.3 per second until it
 		// reaches 1).
-		float num7 = Mathf.Clamp01(this.engineOnTime * 0.3f) * this.Game.GetMaxAccel();
-		if (flag)
+		float thrust = Mathf.Clamp01(this.engineOnTime * 0.3f) * this.Game.GetMaxAccel();
+		if (steering)
 		{
-			base.GetComponent<FSBodyComponent>().body.LinearVelocity += a * num7 * Time.fixedDeltaTime;
+			base.GetComponent<FSBodyComponent>().body.LinearVelocity += forward * thrust * Time.fixedDeltaTime;
 		}
 		else
 		{
-			base.GetComponent<FSBodyComponent>().body.LinearVelocity += a * num7 * Time.fixedDeltaTime;
+			base.GetComponent<FSBodyComponent>().body.LinearVelocity += forward * thrust * Time.fixedDeltaTime;
 		}
 		// Speed is capped only in networked games.
 		if (!this.Game.IsLocalGame())
 		{
-			FSBody body2 = base.GetComponent<FSBodyComponent>().body;
-			Microsoft.Xna.Framework.FVector2 linearVelocity2 = body2.LinearVelocity;
-			float num8 = linearVelocity2.Length();
+			Microsoft.Xna.Framework.FVector2 linearVelocity = body.LinearVelocity;
+			float speed = linearVelocity.Length();
 			float maxSpeed = this.Game.GetMaxSpeed();
-			if (num8 > maxSpeed)
+			if (speed > maxSpeed)
 			{
-				body2.LinearVelocity = linearVelocity2 * (maxSpeed / num8);
+				body.LinearVelocity = linearVelocity * (maxSpeed / speed);
 			}
 		}
 		// Releasing steering stops any remaining spin at once.
-		if (!flag && this.lastSteering)
+		if (!steering && this.lastSteering)
 		{
 			base.GetComponent<FSBodyComponent>().body.AngularVelocity = 0f;
 		}
-		this.lastSteering = flag;
-		Microsoft.Xna.Framework.FVector2 linearVelocity3 = base.GetComponent<FSBodyComponent>().body.LinearVelocity;
-		float num9 = Microsoft.Xna.Framework.FVector2.Dot(linearVelocity3, fvector);
-		linearVelocity3 -= num9 * fvector * Time.fixedDeltaTime * this.Game.GetTireAdhesion();
-		base.GetComponent<FSBodyComponent>().body.LinearVelocity = linearVelocity3;
+		this.lastSteering = steering;
+		Microsoft.Xna.Framework.FVector2 velocity = base.GetComponent<FSBodyComponent>().body.LinearVelocity;
+		float slideSpeed = Microsoft.Xna.Framework.FVector2.Dot(velocity, sideways);
+		velocity -= slideSpeed * sideways * Time.fixedDeltaTime * this.Game.GetTireAdhesion();
+		base.GetComponent<FSBodyComponent>().body.LinearVelocity = velocity;
 		// A falling spline parameter marks wrong-way driving and a rising one clears it; an equal
 		// value keeps the last state.
 		float nextCloseSplineParameter = this.Game.GetSpline().GetNextCloseSplineParameter(this.TrackPoint.position, this.SplineT);
@@ -259,8 +256,8 @@ public class CarPhysics : MonoBehaviour
 		this.SplineT = nextCloseSplineParameter;
 		// After 2.5 s of engine time, driving the wrong way or below speed 2 fills the reset meter
 		// at 0.25/s, so 4 s triggers a reset. Otherwise it drains at the same rate and stops at 0.
-		bool flag5 = this.engineOnTime > 2.5f && (this.wrongDirection || body.LinearVelocity.Length() < 2f);
-		if (flag5)
+		bool stuckOrWrongWay = this.engineOnTime > 2.5f && (this.wrongDirection || body.LinearVelocity.Length() < 2f);
+		if (stuckOrWrongWay)
 		{
 			this.setCarBackOnTrack += 0.25f * Time.fixedDeltaTime;
 		}
@@ -274,10 +271,10 @@ public class CarPhysics : MonoBehaviour
 		}
 		if (this.Game != null)
 		{
-			BoxCollider component = this.Game.GetComponent<BoxCollider>();
+			BoxCollider box = this.Game.GetComponent<BoxCollider>();
 			// Leaving the XY extent of the game's box collider forces an immediate reset.
-			Vector3 p = base.transform.position - this.Game.transform.position - component.center;
-			if (Mathf.Abs(p.x) > component.size.x * 0.5f || Mathf.Abs(p.y) > component.size.y * 0.5f)
+			Vector3 p = base.transform.position - this.Game.transform.position - box.center;
+			if (Mathf.Abs(p.x) > box.size.x * 0.5f || Mathf.Abs(p.y) > box.size.y * 0.5f)
 			{
 				if (Network.isServer)
 				{
@@ -312,55 +309,54 @@ public class CarPhysics : MonoBehaviour
 		{
 			return;
 		}
-		Microsoft.Xna.Framework.FVector2 vector = FSHelper.Vector3ToFVector2(base.transform.rotation * new Vector3(0f, 1f, 0f));
-		Microsoft.Xna.Framework.FVector2 vector2 = base.GetComponent<FSBodyComponent>().body.LinearVelocity;
-		float num = Microsoft.Xna.Framework.FVector2.Dot(vector, vector2);
+		Microsoft.Xna.Framework.FVector2 forward = FSHelper.Vector3ToFVector2(base.transform.rotation * new Vector3(0f, 1f, 0f));
+		Microsoft.Xna.Framework.FVector2 velocity = base.GetComponent<FSBodyComponent>().body.LinearVelocity;
+		float forwardSpeed = Microsoft.Xna.Framework.FVector2.Dot(forward, velocity);
 		// Sideways speed is taken before negative forward speed is clamped, so tyre noise still
 		// sounds while reversing.
-		float num2 = (vector2 - num * vector).Length();
-		if (num < 0f)
+		float sidewaysSpeed = (velocity - forwardSpeed * forward).Length();
+		if (forwardSpeed < 0f)
 		{
-			num = 0f;
+			forwardSpeed = 0f;
 		}
 		// Pitch is 0.8 at standstill and rises 0.05 per unit of forward speed; speed 8 gives 1.2.
-		float num3 = 0.8f + num * 0.05f;
-		float num4 = 0f;
+		float pitch = 0.8f + forwardSpeed * 0.05f;
+		float volume = 0f;
 		// The engine is louder while gaining speed (0.3) than while holding or losing it (0.1).
-		if (num > this.lastCarSpeed)
+		if (forwardSpeed > this.lastCarSpeed)
 		{
-			num4 = 0.3f;
+			volume = 0.3f;
 		}
 		else
 		{
-			num4 = 0.1f;
+			volume = 0.1f;
 		}
-		num4 *= 0.1f + num * 0.01f;
+		volume *= 0.1f + forwardSpeed * 0.01f;
 		// Smoothed readings move 20% (volume) and 10% (pitch) toward the new target each step.
-		this.engineVolume = this.engineVolume * 0.8f + num4 * 0.2f;
-		this.enginePitch = this.enginePitch * 0.9f + num3 * 0.1f;
-		this.lastCarSpeed = num;
-		float num5 = 0f;
+		this.engineVolume = this.engineVolume * 0.8f + volume * 0.2f;
+		this.enginePitch = this.enginePitch * 0.9f + pitch * 0.1f;
+		this.lastCarSpeed = forwardSpeed;
+		float squealVolume = 0f;
 		// Tyres squeal only when sideways speed is above 12.
-		if (num2 > 12f)
+		if (sidewaysSpeed > 12f)
 		{
-			num5 = 0.2f * (1f + num2 * 0.02f);
+			squealVolume = 0.2f * (1f + sidewaysSpeed * 0.02f);
 		}
-		this.tireVolume = 0.9f * this.tireVolume + num5 * 0.1f;
+		this.tireVolume = 0.9f * this.tireVolume + squealVolume * 0.1f;
 		// A velocity change over 3 in one step counts as a crash, at most once every 0.7 s. Volume
 		// is 0.1 + change/40, so a change of 8 gives 0.3.
-		float num6 = (vector2 - this.lastTotalVelocity).Length();
+		float velocityChange = (velocity - this.lastTotalVelocity).Length();
 		this.timeSinceLastCrashSound += Time.fixedDeltaTime;
-		if (num6 > 3f && this.timeSinceLastCrashSound > 0.7f)
+		if (velocityChange > 3f && this.timeSinceLastCrashSound > MinCrashSoundTimeDelta)
 		{
-			float num7 = 0.1f + num6 / 40f;
-			float num8 = Mathf.Min(num6 / 200f, 1f);
+			float crashVolume = 0.1f + velocityChange / 40f;
 			if (this.Game != null)
 			{
-				this.Game.InstantiateEffect(base.transform.position, this.HitClip, num7, 0f);
+				this.Game.InstantiateEffect(base.transform.position, this.HitClip, crashVolume, 0f);
 			}
 			this.timeSinceLastCrashSound = 0f;
 		}
-		this.lastTotalVelocity = vector2;
+		this.lastTotalVelocity = velocity;
 	}
 
 	private void DoSpawnParticles(Vector3 p)
@@ -386,14 +382,14 @@ public class CarPhysics : MonoBehaviour
 		Vector3 from = Vector3.zero;
 		this.Game.GetSpline().GetSplinePosition(this.SplineT, out v, out from);
 		this.engineOnTime = 0f;
-		float num = Mathf.Atan2(from.x, -from.y) + 1.57079637f;
-		num *= 57.29578f;
-		base.transform.rotation = Quaternion.AngleAxis(num, new Vector3(0f, 0f, 1f));
+		float angle = Mathf.Atan2(from.x, -from.y) + 1.57079637f;
+		angle *= Mathf.Rad2Deg;
+		base.transform.rotation = Quaternion.AngleAxis(angle, new Vector3(0f, 0f, 1f));
 		base.transform.position = v;
 		FSBody body = base.GetComponent<FSBodyComponent>().body;
 		// The transform and the physics body are both set so they agree on the new pose.
 		body.Position = FSHelper.Vector3ToFVector2(v);
-		body.Rotation = num * 0.0174532924f;
+		body.Rotation = angle * Mathf.Deg2Rad;
 		body.LinearVelocity = new Microsoft.Xna.Framework.FVector2(0f, 0f);
 		body.AngularVelocity = 0f;
 		base.GetComponent<FSBodyComponent>().ResetInterpolation();
@@ -438,9 +434,7 @@ public class CarPhysics : MonoBehaviour
 		}
 		if (deactivaterenderers)
 		{
-			MeshRenderer[] componentsInChildren = base.gameObject.GetComponentsInChildren<MeshRenderer>();
-			MeshRenderer[] array = componentsInChildren;
-			foreach (MeshRenderer meshRenderer in array)
+			foreach (MeshRenderer meshRenderer in base.gameObject.GetComponentsInChildren<MeshRenderer>())
 			{
 				meshRenderer.enabled = false;
 			}
