@@ -23,7 +23,6 @@ public class GameSelectionPanelControl : Singleton<GameSelectionPanelControl>
 
 	void Start()
 	{
-		UIInput teamNameInputField = TeamNameInput.gameObject.GetComponentInChildren<UIInput>();
 	}
 
 	void OnEnable()
