@@ -63,14 +63,13 @@ public class BackgroundQuad : MonoBehaviour {
         Vector3 campos = Camera.main.transform.position;
         campos.z = zpos;
         transform.position = campos;
-        float hheight = ASHelper.OrthoSize2ViewHeight(Camera.main.orthographicSize);
-        float hwidth = ASHelper.OrthoSize2ViewWidth(Camera.main.orthographicSize);
+        float viewHeight = ASHelper.OrthoSize2ViewHeight(Camera.main.orthographicSize);
+        float viewWidth = ASHelper.OrthoSize2ViewWidth(Camera.main.orthographicSize);
         // Scaling by the view diagonal keeps the quad covering the screen even when rotated; e.g.
-        // half sizes 4 and 3 give 5.
-        float ln = Mathf.Sqrt(hwidth*hwidth + hheight*hheight);
-        transform.localScale = new Vector3(ln,ln,1f);
+        // view sizes 4 and 3 give 5.
+        float diagonal = Mathf.Sqrt(viewWidth*viewWidth + viewHeight*viewHeight);
+        transform.localScale = new Vector3(diagonal,diagonal,1f);
         Mesh mshp = GetComponent<MeshFilter>().mesh;
-        Vector2 cp = campos;
         // Offsets the texture by camera position in the quad's own frame, times MoveFactor, to
         // scroll at a different rate than the world.
         Vector2 cpm = Quaternion.Inverse(transform.rotation) * campos;
