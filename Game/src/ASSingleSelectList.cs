@@ -47,10 +47,10 @@ public class ASSingleSelectList : MonoBehaviour {
 
             UIDraggablePanel p = elementPanel.draggablePanel;
             UIPanel panel = p.GetComponent<UIPanel>();
-            Bounds pinBoxBounds = NGUIMath.CalculateRelativeWidgetBounds(panel.transform, s.transform);
+            Bounds elementBounds = NGUIMath.CalculateRelativeWidgetBounds(panel.transform, s.transform);
             // Offset that would move the panel just far enough to bring the element's bounds fully
             // inside the panel.
-            Vector3 constraint = panel.CalculateConstrainOffset(pinBoxBounds.min, pinBoxBounds.max);
+            Vector3 constraint = panel.CalculateConstrainOffset(elementBounds.min, elementBounds.max);
 
             // Spring panels animate to the new position; other drag effects jump there at once.
             if (p.dragEffect == UIDraggablePanel.DragEffect.MomentumAndSpring) {
