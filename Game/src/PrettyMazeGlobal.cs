@@ -49,8 +49,8 @@ public class PackageDesc
 		return pages[which].color;
 	}
 	
-	public int GetLevelSeed(int id)
-	{	return internalname.GetHashCode()+id;
+	public int GetLevelSeed(int levelid)
+	{	return internalname.GetHashCode()+levelid;
 	}
 	
 	public int GetLevelCount()
