@@ -37,8 +37,8 @@ public class TeamsText : Singleton<TeamsText> {
         if(Flip) {
             // PingPong runs 0..1 and rounding snaps it to 0 or 1, so the text flips by 180 degrees
             // in steps instead of turning smoothly.
-            float range =Mathf.RoundToInt( Mathf.PingPong(Time.time*0.3f, 1));
-            RotscaleTransform.rotation = Quaternion.Euler(0,0,BaseRotation+180*range);
+            float halfTurns =Mathf.RoundToInt( Mathf.PingPong(Time.time*0.3f, 1));
+            RotscaleTransform.rotation = Quaternion.Euler(0,0,BaseRotation+180*halfTurns);
         }
     }
 }
