@@ -16,8 +16,7 @@ public class SoccerGoal : MonoBehaviour
 
     public bool IsBallInGoal()
     {
-        var t = ballInGoal;
-        return t;
+        return ballInGoal;
     }
 
     void Start()
@@ -55,7 +54,7 @@ public class SoccerGoal : MonoBehaviour
     bool OnCollisionEvent(FSFixture fixtureA, FSFixture fixtureB, Contact contact)
     {
         // The ball is assumed to be fixtureB, the other fixture in the contact.
-        SoccerBall ball = fixtureB.Body.UserFSBodyComponent.gameObject.GetComponent<SoccerBall>() as SoccerBall;
+        SoccerBall ball = fixtureB.Body.UserFSBodyComponent.gameObject.GetComponent<SoccerBall>();
         if (ball != null)
         {
             ballInGoal = true;
