@@ -114,7 +114,7 @@ public class SoccerGame : MonoBehaviour
                     //dont make 4th player only 3
                     break;
                 }
-                var newcontrol = (GameObject)Instantiate(ControlPrefab);
+                var newcontrol = Instantiate(ControlPrefab);
                 var fieldcontrol = newcontrol.GetComponent<TouchField>();
 
                 if(isHorizontal)
@@ -123,23 +123,23 @@ public class SoccerGame : MonoBehaviour
                     // are (0,1), (0,0), (1,1), (1,0). Even i sits at the top and is turned toward
                     // the bottom.
                     fieldcontrol.ControlRotation = 180 + 180* (i %2);
-                    fieldcontrol.ViewportPos = new Vector2((int)(i / 2), (int)(1 - (i % 2)));
+                    fieldcontrol.ViewportPos = new Vector2(i / 2, 1 - (i % 2));
                 } else
                 {
                     fieldcontrol.ControlRotation = 180 * (i % 2);
                     if(i/2 == 0)
                     {
-                        fieldcontrol.ViewportPos = new Vector2(0.5f, (int)(i % 2));
+                        fieldcontrol.ViewportPos = new Vector2(0.5f, i % 2);
                     }else
                     {
-                        fieldcontrol.ViewportPos = new Vector2((int)(i % 2), 0.5f);
+                        fieldcontrol.ViewportPos = new Vector2(i % 2, 0.5f);
                     }
                 }
                     
                 
                 fieldcontrol.GameBall = ball.SoccerBallModel.transform;
 
-                SoccerPlayer player = ((GameObject)Object.Instantiate(SoccerPlayerPrefab)).GetComponent<SoccerPlayer>();
+                SoccerPlayer player = Object.Instantiate(SoccerPlayerPrefab).GetComponent<SoccerPlayer>();
                 player.transform.parent = transform;
                 player.Game = this;
 
@@ -196,18 +196,18 @@ public class SoccerGame : MonoBehaviour
         {
             for (int i = 0; i < 2; i++)
             {
-                var newcontrol = (GameObject)Instantiate(ControlPrefab);
+                var newcontrol = Instantiate(ControlPrefab);
                 var fieldcontrol = newcontrol.GetComponent<TouchField>();
                 var fillcolor = TwoPlayerFunSettings.GetPlayerColor(i);
 
                 fieldcontrol.GameBall = ball.SoccerBallModel.transform;
                 fieldcontrol.OutlineColor = fillcolor;
-                fieldcontrol.ViewportPos = new Vector2((int)i, 0.5f);
+                fieldcontrol.ViewportPos = new Vector2(i, 0.5f);
 
                 fieldcontrol.FillColor = fieldcontrol.OutlineColor;
                
 
-                var player = ((GameObject)Object.Instantiate(SoccerPlayerPrefab)).GetComponent<SoccerPlayer>();
+                var player = Object.Instantiate(SoccerPlayerPrefab).GetComponent<SoccerPlayer>();
                 player.transform.parent = transform;
                 player.Controller = Soccer_InputSync.Create(
                     NetworkViewID.unassigned,
@@ -339,8 +339,8 @@ public class SoccerGame : MonoBehaviour
                     {
                         textTop += "   ";
                     }
-                    string pcolor = TwoPlayerFunSettings.GetPlayerName(i);
-                    textTop += pcolor + " " + Goals[i].Points;
+                    string pname = TwoPlayerFunSettings.GetPlayerName(i);
+                    textTop += pname + " " + Goals[i].Points;
                 }
             }
             else if (PlayerMode == TwoPlayerFunSettings.PlayerFunMode.Three)
