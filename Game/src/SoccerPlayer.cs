@@ -139,7 +139,6 @@ public class SoccerPlayer : MonoBehaviour
 		SoccerBall ball = fixtureB.Body.UserFSBodyComponent.gameObject.GetComponent<SoccerBall>();
 		if (ball != null)
 		{
-			FSBody playerbody = gameObject.GetComponent<FSBodyComponent>().body;
 			FSBody ballbody = ball.gameObject.GetComponent<FSBodyComponent>().body;
 			
 			ballbody.LinearVelocity += ExtraBallSpeed;
@@ -202,8 +201,6 @@ public class SoccerPlayer : MonoBehaviour
 					if (ball.GetOwningPlayer() == null)
 					{
 						float TimeSinceLastOwner = ball.GetTimeSinceLastOwned();
-						
-						FSVector2 collisionspeed = fixtureA.Body.LinearVelocity - fixtureB.Body.LinearVelocity;
 						
 						// An opponent bounces off a ball for 0.2 s after it was released, so a
 						// shot cannot be caught at once.
@@ -392,10 +389,10 @@ public class SoccerPlayer : MonoBehaviour
 #endregion
 			
 			// handle input:
-			bool photoTouch = false;
+			bool insideShotArea = false;
 			if (Controller != null)
 			{
-				FSVector2 controllerPush = FSHelper.Vector2ToFVector2(Controller.GetLastPush(out photoTouch));
+				FSVector2 controllerPush = FSHelper.Vector2ToFVector2(Controller.GetLastPush(out insideShotArea));
 				if (controllerPush.Length() > 0.001)
 				{
 					if (!Game.StickyBallMode)
@@ -437,7 +434,7 @@ public class SoccerPlayer : MonoBehaviour
 					
 					lastpush = FSVector2.Zero;
 				}
-				else if (photoTouch && Game.GetBall().GetOwningPlayer() == this && lastpush.Length() > IgnorePushTime)
+				else if (insideShotArea && Game.GetBall().GetOwningPlayer() == this && lastpush.Length() > IgnorePushTime)
 				{
 					FSVector2 acceleration = lastpush * 140.0f;
 					
@@ -577,8 +574,7 @@ public class SoccerPlayer : MonoBehaviour
 			if (acceleration > 60f)
 			{
 				float effectVol = acceleration / 400f;
-				float effectPitch = Mathf.Min(acceleration / 200f, 1f);
-				float maxEffectVol = 1f;
+				float effectPitch = 1f;
 				if (effectVol > 0.25f)
 				{
 					effectVol = 0.25f;
@@ -586,7 +582,7 @@ public class SoccerPlayer : MonoBehaviour
 				
 				if (Game != null)
 				{
-					Game.InstantiateEffect(transform.position, PlayerSoundClip, effectVol, maxEffectVol, 0f);
+					Game.InstantiateEffect(transform.position, PlayerSoundClip, effectVol, effectPitch, 0f);
 				}
 			}
 			
