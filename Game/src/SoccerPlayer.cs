@@ -269,7 +269,7 @@ public class SoccerPlayer : MonoBehaviour
 			{
 				// Dot is negative when the two bodies approach. A closing speed of 50 along c
 				// gives an extra 50 * 0.2 = 10 toward the ball.
-				ExtraBallSpeed = -Dot * c * IgnorePushTime;
+				ExtraBallSpeed = -Dot * c * 0.2f;
 			}
 		}
 		
@@ -313,7 +313,7 @@ public class SoccerPlayer : MonoBehaviour
 		nextIntensity = lastIntensity + maxChange;
 		
 		// calculate acceleration:
-		float maxRotSpeed = MinTimeBetweenPushes;
+		float maxRotSpeed = 0.6f;
  		// Equal weights give the midpoint of the new and old directions, so the arrow turns
  		// smoothly. Exactly opposite directions cancel to zero, and Normalize then leaves zero.
  		nextAimDir = nextAimDir * maxRotSpeed + currentAimDir.normalized * maxRotSpeed;
@@ -434,7 +434,7 @@ public class SoccerPlayer : MonoBehaviour
 					
 					lastpush = FSVector2.Zero;
 				}
-				else if (insideShotArea && Game.GetBall().GetOwningPlayer() == this && lastpush.Length() > IgnorePushTime)
+				else if (insideShotArea && Game.GetBall().GetOwningPlayer() == this && lastpush.Length() > 0.2f)
 				{
 					FSVector2 acceleration = lastpush * 140.0f;
 					
@@ -499,7 +499,7 @@ public class SoccerPlayer : MonoBehaviour
 		if (controllerIsInShotAimMode && nextIsTouched == true)
 		{
 			// In shot aim mode the arrow blinks on a 0.2 s cycle and is shown 75% of the time.
-			Arrow.SetActive(Mathf.Repeat(Time.time, IgnorePushTime) > 0.05f);
+			Arrow.SetActive(Mathf.Repeat(Time.time, 0.2f) > 0.05f);
 		}
 		else
 		{
@@ -548,7 +548,7 @@ public class SoccerPlayer : MonoBehaviour
 				
 				Vector3 playerAcceleration = FSHelper.FVector2ToVector3(body.LinearVelocity - lastVelocity) / Time.fixedDeltaTime;
 
-				figureAcceleration += playerAcceleration * IgnorePushTime;
+				figureAcceleration += playerAcceleration * 0.2f;
 
 				figureVelocity += figureAcceleration * Time.fixedDeltaTime;
 
