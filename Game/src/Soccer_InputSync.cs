@@ -315,8 +315,8 @@ public class Soccer_InputSync : MonoBehaviour
 	void OnSerializeNetworkView (BitStream stream, NetworkMessageInfo info)
 	{
 		float mul = 20f;		
-		short a = 0;
-		short b = 0;
+		short aimX = 0;
+		short aimY = 0;
 		
 		if (stream.isWriting) {
 			// Nothing is written until the host allows it. A writer that returns early also skips
@@ -342,18 +342,18 @@ public class Soccer_InputSync : MonoBehaviour
 			}
 			// Each axis is sent as a short in twentieths, so 0.537 goes out as 11 and reads back
 			// as 0.55.
-			a = (short)Mathf.RoundToInt (currentAim.x * mul);
-			b = (short)Mathf.RoundToInt (currentAim.y * mul);
+			aimX = (short)Mathf.RoundToInt (currentAim.x * mul);
+			aimY = (short)Mathf.RoundToInt (currentAim.y * mul);
 		}
 		
-		stream.Serialize (ref a);
-		stream.Serialize (ref b);
+		stream.Serialize (ref aimX);
+		stream.Serialize (ref aimY);
 		
 		stream.Serialize (ref isTouched);
 		stream.Serialize (ref isInBallShotMode);
 		if (stream.isReading) {
-			currentAim.x = a / mul;
-			currentAim.y = b / mul;
+			currentAim.x = aimX / mul;
+			currentAim.y = aimY / mul;
 			currentAim = gameOutput.transform.rotation * currentAim;			
 		}
 		
