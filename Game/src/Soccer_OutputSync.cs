@@ -51,7 +51,7 @@ public class Soccer_OutputSync : A42Game_OuputSync
 		}
 		
 		//spawn local object
-		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_Control)as GameObject;
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_Control);
 		TouchField controls = go.GetComponent<TouchField> ();
 		controls.ViewportPos = viewportpos;
 		controls.ControlRotation = controlrotation;
@@ -82,7 +82,7 @@ public class Soccer_OutputSync : A42Game_OuputSync
 			return;
 		}
 		
-		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_Player)as GameObject;
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_Player);
 		SoccerPlayer player = go.GetComponent<SoccerPlayer> ();
 		player.OutlineColor = NetworkUtils.ToColor (playercolor);						
 		player.FillColor = NetworkUtils.ToColor (teamcolor);
@@ -108,20 +108,20 @@ public class Soccer_OutputSync : A42Game_OuputSync
 		if (Network.isServer) {
 			return;
 		}
-		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_BallSmall)as GameObject;
-		SoccerBall result;
-		result = go.GetComponent<SoccerBall> ();
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.SoccerGamePrefab_BallSmall);
+		SoccerBall ball;
+		ball = go.GetComponent<SoccerBall> ();
 
-		result.transform.parent = transform;
+		ball.transform.parent = transform;
 		// The host owns the ball's physics, so the local body is removed and the ball only follows
 		// packets.
-		GameObject.Destroy (result.GetComponent <FSBodyComponent>());
-		result.transform.localPosition = pos;
-		result.transform.localRotation = rotation;
+		GameObject.Destroy (ball.GetComponent <FSBodyComponent>());
+		ball.transform.localPosition = pos;
+		ball.transform.localRotation = rotation;
 
-		clientSoccerBall = result;
+		clientSoccerBall = ball;
 		
-		Client_ID2ObjectData.Add (objectid, new SoccerBallSync (result.gameObject, objectid, transform.position, allowedPositionBox));
+		Client_ID2ObjectData.Add (objectid, new SoccerBallSync (ball.gameObject, objectid, transform.position, allowedPositionBox));
 		
 	}
 
