@@ -103,10 +103,10 @@ public class ReplayScript : MonoBehaviour
 		foreach (var t in Recorded)
 		{
 			var dat = mRecords[t];
-			var ddat = dat[frameid];
-			t.rotation = ddat.Rotation;
-			t.position = ddat.Position;
-			t.localScale = ddat.LocalScale;
+			var frameData = dat[frameid];
+			t.rotation = frameData.Rotation;
+			t.position = frameData.Position;
+			t.localScale = frameData.LocalScale;
 			
 			var fsb = t.GetComponent<FSBodyComponent>();
 			if (fsb != null)
@@ -152,14 +152,14 @@ public class ReplayScript : MonoBehaviour
 		float playTime = GetReplayTime() * 0.75f;
 		
 		//time to clip frame number
-		int clipEndFrame = currentRecordFrame - clipFrameCount;
+		int clipStartFrame = currentRecordFrame - clipFrameCount;
 		
 		int frameNum = Mathf.FloorToInt(playTime / Time.fixedDeltaTime);
 		
 		//modulo frames
 		int passedFrame = MathMod(frameNum,clipFrameCount);
 		
-		int frameAbs = MathMod(clipEndFrame + passedFrame, MaxFrameCount);
+		int frameAbs = MathMod(clipStartFrame + passedFrame, MaxFrameCount);
 		
 		SetReplayFrame(frameAbs);
 	}
