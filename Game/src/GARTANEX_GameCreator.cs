@@ -180,17 +180,17 @@ public class GARTANEX_GameCreator : Singleton<GARTANEX_GameCreator> {
         //scale according to amount of players
         float scale = 1.2f + Mathf.Sqrt(totalplayers * 0.5f) * 0.5f;
         go.transform.localScale *= scale;
-        FSShapeComponent[] summation = go.GetComponentsInChildren<FSShapeComponent>();
-        Vector2 tempvec;
+        FSShapeComponent[] shapes = go.GetComponentsInChildren<FSShapeComponent>();
+        Vector2 vertex;
         // Physics polygon coordinates do not follow the transform scale, so each vertex is scaled
         // by the same factor.
-        for (int a = 0; a < summation.Length; a++)
+        for (int a = 0; a < shapes.Length; a++)
         {
-            for (int b = 0; b < summation[a].PolygonCoordinates.Length; b++)
+            for (int b = 0; b < shapes[a].PolygonCoordinates.Length; b++)
             {
-                tempvec = (Vector2)(summation[a].PolygonCoordinates[b]);
-                tempvec *= scale;
-                summation[a].PolygonCoordinates[b] = tempvec;
+                vertex = shapes[a].PolygonCoordinates[b];
+                vertex *= scale;
+                shapes[a].PolygonCoordinates[b] = vertex;
             }
         }
 
