@@ -112,9 +112,9 @@ public class UDP_Ping {
                 IPEndPoint ep = new IPEndPoint(0, 0);
                 byte[] data = udpclient.Receive(ref ep);
 
-                string data2 = Encoding.UTF8.GetString(data);
+                string payload = Encoding.UTF8.GetString(data);
                 // Must match the key format built in SendPing, or no reply is ever matched.
-                string address = ep.Address + ":" + ep.Port + ":" + data2;
+                string address = ep.Address + ":" + ep.Port + ":" + payload;
                 lock (this)
                 {
                     if (sendRequests.ContainsKey(address))
