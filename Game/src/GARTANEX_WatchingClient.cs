@@ -28,11 +28,11 @@ public class GARTANEX_WatchingClient : Singleton<GARTANEX_WatchingClient>
         {
             try
             {
-                string[] temp = WatchingClientCode.Split(';');
-                GARTANEX_Client.ServerIP = temp[0];
-                GARTANEX_Client.ServerPort = int.Parse(temp[1]);
-                GARTANEX_Client.Password = temp[2];
-                WatchingRoomID = temp[3];
+                string[] fields = WatchingClientCode.Split(';');
+                GARTANEX_Client.ServerIP = fields[0];
+                GARTANEX_Client.ServerPort = int.Parse(fields[1]);
+                GARTANEX_Client.Password = fields[2];
+                WatchingRoomID = fields[3];
 
                 codeOk = true;
                 newWatchingCode = string.Empty;
