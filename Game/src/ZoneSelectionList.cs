@@ -170,12 +170,12 @@ public class ZoneSelectionList : MonoBehaviour {
             if(client == null || !client.IsClientConnected()) {
                 // Allows 4 seconds without a connection, or 10 seconds connected with no zone
                 // list, before giving up.
-                if(waitingTime > 4) {
+                if(waitingTime > OnlineSetupControl.WaitingForConnectionTimeout) {
                     OnlineSetupControl.Instance.ShowCouldNotConnectError();
                 }
             }
             else {
-                if(waitingTime > 10) {
+                if(waitingTime > OnlineSetupControl.WaitingForResponseTimeout) {
                     OnlineSetupControl.Instance.ShowCouldNotConnectError();
                 }
             }
