@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public class Transform : Component
 	{
-		Transform up;
+		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get; set; }
@@ -13,8 +13,8 @@ namespace UnityEngine
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		// Setting the parent keeps the world pose, as in Unity.
-		public Transform parent { get { return up; } set { Attach(value, true, true); } }
-		internal Transform Root { get { return up is null ? this : up.Root; } }
+		public Transform parent { get { return parentTransform; } set { Attach(value, true, true); } }
+		internal Transform Root { get { return parentTransform is null ? this : parentTransform.Root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
@@ -22,8 +22,8 @@ namespace UnityEngine
 		{
 			Vector3 pos = position, s = lossyScale;
 			Quaternion rot = rotation;
-			up?.children.Remove(this);
-			up = p;
+			parentTransform?.children.Remove(this);
+			parentTransform = p;
 			p?.children.Add(this);
 			if (keepWorld)
 			{
@@ -38,14 +38,14 @@ namespace UnityEngine
 
 		public Vector3 position
 		{
-			get { return up is null ? localPosition : up.TransformPoint(localPosition); }
-			set { localPosition = up is null ? value : up.InverseTransformPoint(value); }
+			get { return parentTransform is null ? localPosition : parentTransform.TransformPoint(localPosition); }
+			set { localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
 		{
-			get { return up is null ? localRotation : up.rotation * localRotation; }
-			set { localRotation = up is null ? value : Quaternion.Inverse(up.rotation) * value; }
+			get { return parentTransform is null ? localRotation : parentTransform.rotation * localRotation; }
+			set { localRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
@@ -54,7 +54,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				Vector3 s = localScale, ps = up is null ? Vector3.one : up.lossyScale;
+				Vector3 s = localScale, ps = parentTransform is null ? Vector3.one : parentTransform.lossyScale;
 				return new Vector3(s.x * ps.x, s.y * ps.y, s.z * ps.z);
 			}
 		}
@@ -63,13 +63,13 @@ namespace UnityEngine
 		{
 			Vector3 s = localScale;
 			Vector3 v = localPosition + localRotation * new Vector3(p.x * s.x, p.y * s.y, p.z * s.z);
-			return up is null ? v : up.TransformPoint(v);
+			return parentTransform is null ? v : parentTransform.TransformPoint(v);
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
-			if (!(up is null))
-				p = up.InverseTransformPoint(p);
+			if (!(parentTransform is null))
+				p = parentTransform.InverseTransformPoint(p);
 			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition), s = localScale;
 			return new Vector3(v.x / s.x, v.y / s.y, v.z / s.z);
 		}
@@ -82,7 +82,7 @@ namespace UnityEngine
 			get
 			{
 				Matrix4x4 m = Matrix4x4.TRS(localPosition, localRotation, localScale);
-				return up is null ? m : up.LocalToWorld * m;
+				return parentTransform is null ? m : parentTransform.LocalToWorld * m;
 			}
 		}
 
