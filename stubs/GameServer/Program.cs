@@ -15,7 +15,7 @@ public static class GameServerMain
 	public static void Main(string[] args)
 	{
 		MainServer main = new MainServer();
-		int port = 25002, mainPort = 25001, udpPort = 25000;
+		int port = 25002, mainPort = TwoPlayerFunGlobal.MainServerPort, udpPort = 25000;
 		string password = "standin", game = "TankFight";
 		float seconds = 120;
 		int limit = 3;

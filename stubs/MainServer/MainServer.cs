@@ -66,7 +66,7 @@ namespace StandIns
 			return zone + "/" + (game ?? "All");
 		}
 
-		public void Start(int port = 25001, int udpPort = 25000)
+		public void Start(int port = TwoPlayerFunGlobal.MainServerPort, int udpPort = 25000)
 		{
 			running = true;
 			listener = new TcpListener(Address, port);

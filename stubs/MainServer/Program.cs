@@ -16,7 +16,7 @@ using System.Threading;
 using StandIns;
 
 MainServer server = new MainServer();
-int port = 25001, udpPort = 25000, teams = 0;
+int port = TwoPlayerFunGlobal.MainServerPort, udpPort = 25000, teams = 0;
 for(int i = 0; i + 1 < args.Length; i += 2)
 {
 	string v = args[i + 1];
