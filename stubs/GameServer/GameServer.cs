@@ -26,7 +26,7 @@ public class GameServer
 	public readonly NetworkServer Net;
 	public readonly MainServer Main;
 	public string DefaultGame = "TankFight", Zone = "Europe", Address = "127.0.0.1", Password;
-	public float GameSeconds = 120, StartWait = 30;
+	public float GameSeconds = 120, StartWait = GARTANEX_Server.MaxWaitForGameStartTime;
 	public int PointLimit = 3;
 	public readonly List<Room> Rooms = new List<Room>();
 	readonly ConcurrentQueue<MainServer.StartedGame> started = new ConcurrentQueue<MainServer.StartedGame>();
