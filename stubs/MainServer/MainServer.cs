@@ -336,7 +336,7 @@ namespace StandIns
 				if(g.Sum(c => c.Players) < 4 && Now - g.Min(c => c.Since) < SearchSeconds)
 					continue;
 				StartedGame s = new StartedGame { Zone = g.First().Zone, Competition = g.First().Game, Clients = new List<Client>(), StartAt = Now + CountdownSeconds };
-				s.Game = s.Competition == "All" ? Games[random.Next(3)] : s.Competition;
+				s.Game = s.Competition == "All" ? Games[random.Next(Games.Length)] : s.Competition;
 				s.MapID = g.First().MapID;
 				foreach(Client c in g.OrderBy(c => c.Since))
 					if(s.Clients.Count == 0 || s.Clients.Sum(x => x.Players) + c.Players <= 4)
