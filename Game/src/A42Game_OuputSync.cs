@@ -54,8 +54,8 @@ public abstract class A42Game_OuputSync : MonoBehaviour
     {
         yield return new WaitForSeconds(ttl);
         // Throws if the id was removed before the delay ended.
-        GameObject obj = Client_ID2ObjectData[objectid].gameObject;
-        Destroy(obj);
+        GameObject go = Client_ID2ObjectData[objectid].gameObject;
+        Destroy(go);
         Client_ID2ObjectData.Remove(objectid);
     }
 
@@ -73,7 +73,6 @@ public abstract class A42Game_OuputSync : MonoBehaviour
 
     protected virtual void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info)
     {
-        Vector3 currentPos = Vector3.zero;
         if (stream.isReading)
         {
             // The one-way delay feeds the client's playback timing estimate.
@@ -106,14 +105,14 @@ public abstract class A42Game_OuputSync : MonoBehaviour
             stream.Serialize(ref listsize);
 
             char objectid;
-            char typenettransferheaterchar;
+            char typeid;
 
             for (int a = 0; a < listsize; a++)
             {
                 objectid = (char)0;
-                typenettransferheaterchar = (char)0;
+                typeid = (char)0;
                 stream.Serialize(ref objectid);
-                stream.Serialize(ref typenettransferheaterchar);
+                stream.Serialize(ref typeid);
 
 
                 if (objectid != NoOBjectID && Client_ID2ObjectData.ContainsKey(objectid))
@@ -123,8 +122,8 @@ public abstract class A42Game_OuputSync : MonoBehaviour
                 else
                 {
                     //create a new object
-                    SyncObjectBase obj = SyncObjectBase.CreateInstanceOfType(typenettransferheaterchar, transform.position, allowedPositionBox);
-                    obj.Read(stream, timestamp);
+                    SyncObjectBase newObject = SyncObjectBase.CreateInstanceOfType(typeid, transform.position, allowedPositionBox);
+                    newObject.Read(stream, timestamp);
                 }
             }
             foreach (SyncObjectBase data in Client_ID2ObjectData.Values)
