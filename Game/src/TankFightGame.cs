@@ -181,13 +181,13 @@ public class TankFightGame : MonoBehaviour
     /// <param name="ttl">The time this effect lives</param>
     public void InstantiateEffect(Vector3 pos, Object effect, float scalevolume, float ttl)
     {
-        float volume = 1f;
+        float pitch = 1f;
         if (Network.isServer)
         {
         }
         else
         {
-            Singleton<GARTANEX_GameCreator>.Instance.CreateEffect(Singleton<GARTANEX_GameCreator>.Instance.GetEffectID(effect), pos, scalevolume, volume, ttl);
+            Singleton<GARTANEX_GameCreator>.Instance.CreateEffect(Singleton<GARTANEX_GameCreator>.Instance.GetEffectID(effect), pos, scalevolume, pitch, ttl);
         }
     }
 
@@ -241,11 +241,11 @@ public class TankFightGame : MonoBehaviour
         // other gets 2.
         while (indexStartPoints.Count > 0)
         {
-            int list = Random.Range(0, indexStartPoints.Count);
-            List<TankStartPoint> base_list = indexStartPoints[list];
-            indexStartPoints.Remove(base_list);
+            int groupIndex = Random.Range(0, indexStartPoints.Count);
+            List<TankStartPoint> group = indexStartPoints[groupIndex];
+            indexStartPoints.Remove(group);
 
-            teamStartPoints[index].AddRange(base_list);
+            teamStartPoints[index].AddRange(group);
 
             ++index;
             index %= teamStartPoints.Count;
@@ -706,7 +706,7 @@ public class TankFightGame : MonoBehaviour
         {
             ///Starts waiting for all the tanks
 
-            bool start = false;
+            bool notAllReady = false;
 
             if (!IsLocalGame())
             {
@@ -717,11 +717,11 @@ public class TankFightGame : MonoBehaviour
 
             foreach (TankPhysics t in tanks)
             {
-                // A tank with no input never lets the fight start, because start is set to true
+                // A tank with no input never lets the fight start, because notAllReady is set to true
                 // while checking. The same happens for any tank not yet in Play mode.
                 if (t.ControllerInput == null)
                 {
-                    start = true;
+                    notAllReady = true;
                 }
                 else
                 {
@@ -744,12 +744,12 @@ public class TankFightGame : MonoBehaviour
 
                     if (t.ControllerInput.GetMode() != VehicleControls.Mode.Play)
                     {
-                        start = true;
+                        notAllReady = true;
                     }
                 }
             }
 
-            if (!start)
+            if (!notAllReady)
             {
                 // This runs once, when every tank has reached Play, and turns the wait for players
                 // into the fight.
@@ -802,17 +802,17 @@ public class TankFightGame : MonoBehaviour
                 // This counts changes of team id along the tank list, not distinct teams. In team
                 // mode the tanks go 0,1,0,1, so two live teammates who are not next to each other
                 // count as 2.
-                int votes = -1;
+                int lastTeamID = -1;
                 int activecount = 0;
 
                 foreach (TankPhysics t in tanks)
                 {
                     if (t.gameObject.activeSelf)
                     {
-                        if (votes != t.TeamID)
+                        if (lastTeamID != t.TeamID)
                         {
                             ++activecount;
-                            votes = t.TeamID;
+                            lastTeamID = t.TeamID;
                         }
                     }
                 }
@@ -821,19 +821,19 @@ public class TankFightGame : MonoBehaviour
                 {
                     // The round waits while an enemy shell is still in flight, since it could
                     // still take out the last survivor.
-                    if (GetCurrentShellCountNotFromTeam(votes) == 0)
+                    if (GetCurrentShellCountNotFromTeam(lastTeamID) == 0)
                     {
                         if (activecount == 1)
                         {
                             if (scoreMode == ScoreMode.Survivor)
                             {
                                 ///Scoring team survived
-                                teamPoints[votes]++;
+                                teamPoints[lastTeamID]++;
                                 UpdateScoreText();
 
                                 // In Survivor mode the game can end right here, before a next
                                 // round starts.
-                                if (PointLimit != 0 && teamPoints[votes] >= PointLimit)
+                                if (PointLimit != 0 && teamPoints[lastTeamID] >= PointLimit)
                                 {
                                     SetGameFinished();
                                     return;
