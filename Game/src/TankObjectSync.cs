@@ -26,23 +26,22 @@ public class TankObjectSync : GameObjectSync {
 		bool ret = base.Read (stream, p);
 		if (ret) {
 
-			char intX = (char)0, intZ = (char)0;
+			char volume = (char)0, pitch = (char)0;
 
 			// Both values are read before the null check so the stream stays aligned with what the
 			// sender wrote.
-			stream.Serialize (ref intX);
-			stream.Serialize (ref intZ);
+			stream.Serialize (ref volume);
+			stream.Serialize (ref pitch);
 
 			if (p == null) {
 				return ret;
 			}
 
 			TankPacket tP = (TankPacket)p;
-			PacketBase po = p;
 
 			// A received 255 maps to MaxVolume; 128 gives 128/255*2, about 1.0.
-			tP.engineVolume = ((float) (intX / 255.0f) * MaxVolume);
-			tP.enginePitch = ((float) (intZ / 255.0f) * MaxPitch);
+			tP.engineVolume = ((volume / 255.0f) * MaxVolume);
+			tP.enginePitch = ((pitch / 255.0f) * MaxPitch);
 
 		}
 		return ret;
