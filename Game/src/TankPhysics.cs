@@ -220,7 +220,7 @@ public class TankPhysics : MonoBehaviour
 
         //How fast we are going on the direction we are going
         //dot computes the dot product. if a.dot(b) = 0 it means they are perpendicular
-        float dofwspeed = Microsoft.Xna.Framework.FVector2.Dot(speed, dir);
+        float forwardSpeed = Microsoft.Xna.Framework.FVector2.Dot(speed, dir);
 
         // Shots are only allowed while a round is running, so fire pressed during the Ready or
         // round end screens does nothing.
@@ -231,11 +231,11 @@ public class TankPhysics : MonoBehaviour
             shell.transform.parent = game.transform;
             shell.transform.position = ShellStart.position;
 
-            TankShell shells = shell.GetComponent<TankShell>();
-            shells.Owner = this;
+            TankShell tankShell = shell.GetComponent<TankShell>();
+            tankShell.Owner = this;
             playedReloadSound = false;
 
-            shells.SetInitSpeed(((UnityEngine.Vector2)(transform.rotation * new UnityEngine.Vector3(0f,1f,0f))) * game.ShellSpeed);
+            tankShell.SetInitSpeed(((UnityEngine.Vector2)(transform.rotation * new UnityEngine.Vector3(0f,1f,0f))) * game.ShellSpeed);
             game.InstantiateEffect(transform.position, FireSound, 0.5f, 0f);
 
             ready2Fire = 0f;
@@ -336,7 +336,7 @@ public class TankPhysics : MonoBehaviour
             {
                 forward = true;
 
-                if (dofwspeed < maxspeed)
+                if (forwardSpeed < maxspeed)
                 {
                     GetComponent<FSBodyComponent>().body.LinearVelocity += speedincr;
                 }
@@ -346,7 +346,7 @@ public class TankPhysics : MonoBehaviour
             {
                 forward = true;
 
-                if (dofwspeed > -maxspeed * 0.92f)
+                if (forwardSpeed > -maxspeed * 0.92f)
                 {
                     GetComponent<FSBodyComponent>().body.LinearVelocity -= speedincr;
                 }
@@ -378,7 +378,7 @@ public class TankPhysics : MonoBehaviour
         //Update speed visuals
         if (enginesOn)
         {
-            float speedVisual = ((Microsoft.Xna.Framework.FVector2)GetComponent<FSBodyComponent>().body.LinearVelocity).Length();
+            float speedVisual = GetComponent<FSBodyComponent>().body.LinearVelocity.Length();
             if (steerd)
             {
                 speedVisual += 10f;
