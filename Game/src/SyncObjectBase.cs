@@ -57,7 +57,7 @@ public abstract class SyncObjectBase {
 		}
 		ConstructorInfo ci = SyncTypes[typeid].GetConstructor(new Type[]{typeof(GameObject), typeof(int), typeof(UnityEngine.Vector3), typeof(BoxCollider)});
 		
-		return (SyncObjectBase) ci.Invoke(new System.Object[]{null, (int)255, _gamePosition, _allowedPositions});
+		return (SyncObjectBase) ci.Invoke(new System.Object[]{null, 255, _gamePosition, _allowedPositions});
 	}
 	public void ClearPackets() {
 		if (packets!=null)
