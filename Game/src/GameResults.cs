@@ -61,19 +61,19 @@ public class GameResults : Singleton<GameResults>
 	}
 	
 	
-	public TextMesh[] GetSortedTextMeshs(GameObject comp)
+	public TextMesh[] GetSortedTextMeshs(GameObject parent)
 	{
-		TextMesh[] arr = comp.GetComponentsInChildren<TextMesh>();
+		TextMesh[] meshes = parent.GetComponentsInChildren<TextMesh>();
 		// Rows are ordered by object name, so the posid index follows that name order. With
 		// ordinary string comparison, "10" sorts before "2".
-		Array.Sort(arr, (TextMesh m1, TextMesh m2) => m1.gameObject.name.CompareTo(m2.gameObject.name));
+		Array.Sort(meshes, (TextMesh m1, TextMesh m2) => m1.gameObject.name.CompareTo(m2.gameObject.name));
 		
-		foreach(var m in arr)
+		foreach(var m in meshes)
 		{
 			m.gameObject.SetActive(false);
 		}
 		
-		return arr;		
+		return meshes;		
 		
 	}
 	
