@@ -78,31 +78,27 @@ public class CameraFitter
 					ScreenBound.size[i],
 					wbound.size[i]
 				);
-			int axis=0;
 			float scale_min=0;
 			// The smaller ratio lets both axes fit, e.g. screen 10x4 and world 5x4 give 2 and 1,
 			// so 1.
 			if(sc[0] < sc[1])
 			{
-				axis = 0; scale_min = sc[0];
+				scale_min = sc[0];
 			}
 			else
 			{
-				axis = 1; scale_min = sc[1];
+				scale_min = sc[1];
 			}
-			UnityEngine.Ray ray = new UnityEngine.Ray();
 
 			pos = wbound.center;
 			if(ScreenBounds.Length > 1)
 			{
 				UnityEngine.Ray sRay = new UnityEngine.Ray();
 
-				int cnt = 0;
 				foreach(var t in WorldObjects)
 				{
 					if(!t.gameObject.activeSelf)
 						continue;
-					cnt++;
 
 					var p_src = t.position;
 					var p_src_screen_axis = (p_src-pos)*scale_min + ScreenBound.center;
@@ -127,13 +123,11 @@ public class CameraFitter
 						float ray_len = pToCam.magnitude;
 						float ray_len_shortest = ray_len;
 
-						int sci = 0;
 						foreach(var screen in ScreenBounds)
 						{
 							float screen_len = ray_len;
 							if(screen.IntersectRay(sRay,out screen_len))
 								ray_len_shortest = UnityEngine.Mathf.Min(ray_len_shortest , screen_len);
-							sci++;
 						}
 						// Shrinks the scale by the part of the ray lying outside every region,
 						// e.g. length 10 and nearest hit 4 give 0.6.
