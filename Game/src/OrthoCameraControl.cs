@@ -50,7 +50,6 @@ public class OrthoCameraControl : Singleton<OrthoCameraControl> {
         // Zero-length curves hold the camera still until a target is set.
         moveFunction.Set(transform.position, transform.position, 0f);
         orthoSizeFunction.Set(GetComponent<Camera>().orthographicSize, GetComponent<Camera>().orthographicSize, 0f);
-        float z = transform.position.z;
 
     }
 
