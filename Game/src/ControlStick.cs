@@ -29,15 +29,15 @@ public class ControlStick : MonoBehaviour
 		stick = (GameObject)Instantiate(StickPrefab);
 		stick.transform.parent = transform;
 		
-		var splines = stick.GetComponent<RageSpline>();
-		splines.fillColor1 = StickColor;
-		splines.fillColor1.a = 0.5f;
+		var spline = stick.GetComponent<RageSpline>();
+		spline.fillColor1 = StickColor;
+		spline.fillColor1.a = 0.5f;
 		
-		splines.fillColor2.a = 0.5f;
-		splines.outlineColor1.a = 0.5f;
+		spline.fillColor2.a = 0.5f;
+		spline.outlineColor1.a = 0.5f;
 		
 		// force update of circles
-		splines.RefreshMesh(false, false, false);
+		spline.RefreshMesh(false, false, false);
 	}
 	
 	
