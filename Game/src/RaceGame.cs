@@ -58,10 +58,6 @@ public class RaceGame : MonoBehaviour
 			b =  b.Remove(0, "StartPoint".Length);
 			return int.Parse(a) - int.Parse(b);
 		});
-		
-		float chassicLength = 0.13f;
-		float tirePosXOffset = 0.45f;
-		float tirePosYOffset = 0.05f;
 	}
 	
 	public float GetMaxSteerSpeed()
@@ -209,12 +205,12 @@ public class RaceGame : MonoBehaviour
 			// over to the next car, so a team's cars must be consecutive.
 			if (raceTeamStates.Count <= teamId)
 			{
-				var obj = new GameObject("RaceTeamState");
-				obj.transform.parent = transform;
+				var teamObject = new GameObject("RaceTeamState");
+				teamObject.transform.parent = transform;
 				// Marker offset across the track: team 0 at -2.25, team 1 at +2.25, team 2 at
 				// -6.75 and team 3 at +6.75 along the normal.
-				obj.transform.position = GetSpline().GetSplinePosition(0) + (GetSpline().GetSplineNormal(0)*4.5f*((teamId/2)+0.5f)*((teamId % 2 == 1)?1:-1));
-				teamState = obj.AddComponent<RaceTeamState>();
+				teamObject.transform.position = GetSpline().GetSplinePosition(0) + (GetSpline().GetSplineNormal(0)*4.5f*((teamId/2)+0.5f)*((teamId % 2 == 1)?1:-1));
+				teamState = teamObject.AddComponent<RaceTeamState>();
 				teamState.TeamCars = new List<CarPhysics>();
 				teamState.TeamID = teamId;
 				raceTeamStates.Add(teamState);
@@ -225,7 +221,7 @@ public class RaceGame : MonoBehaviour
 				{
 					var positionMarker = (GameObject.Instantiate(Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_PositionMarker) as GameObject).GetComponent<RaceGameTeamPositionMarker>();
 					positionMarker.TeamColor = GetPlayerColor(teamId);
-					positionMarker.transform.parent = obj.transform;
+					positionMarker.transform.parent = teamObject.transform;
 					positionMarker.transform.localPosition = Vector3.zero;
 				}
 			}
@@ -258,8 +254,8 @@ public class RaceGame : MonoBehaviour
 					cb.transform.rotation = Quaternion.EulerRotation(0,0,Mathf.PI);
 			}
 			
-			var go2 = GameObject.Instantiate(RaceCarPrefab) as GameObject;
-			var carPhysics = go2.GetComponent<CarPhysics>();
+			var carObject = GameObject.Instantiate(RaceCarPrefab) as GameObject;
+			var carPhysics = carObject.GetComponent<CarPhysics>();
 			
 			carPhysics.transform.parent = gameObject.transform;
 			carPhysics.Game = this;
@@ -279,8 +275,8 @@ public class RaceGame : MonoBehaviour
 			int startpointID = TeamPositions[teamId] + CarsInTeamPositions[playerId]*MaxTeams;
 			
 			var sp = startPoints[startpointID];
-			go2.transform.position = sp.transform.position;
-			go2.transform.rotation =  sp.transform.rotation * Quaternion.EulerAngles(0,0,Mathf.PI/2.0f);
+			carObject.transform.position = sp.transform.position;
+			carObject.transform.rotation =  sp.transform.rotation * Quaternion.EulerAngles(0,0,Mathf.PI/2.0f);
 			carPhysics.PlayerID = i;
 			
 			carPhysics.Controller = RaceGame_InputSync.Create(NetworkViewID.unassigned,true,vc,this);
@@ -374,7 +370,7 @@ public class RaceGame : MonoBehaviour
 	private void UpdateGameState()
 	{
 		bool isAnyoneLeft = true;
-		int cc = 0;
+		int racingTeams = 0;
 		for (int i = 0; i < raceTeamStates.Count; i++)
 		{
 			var c = raceTeamStates[i];
@@ -387,18 +383,15 @@ public class RaceGame : MonoBehaviour
 			// Progress is averaged as distance rather than spline parameter, because the parameter
 			// is not proportional to length. A team counts as far as its mean car.
 			float l = 0;
-			foreach (var ccc in c.TeamCars)
+			foreach (var car in c.TeamCars)
 			{
-				float sp = ccc.GetSplinePosition();
+				float sp = car.GetSplinePosition();
 				l += GetSpline().GetLengthFromParameter(sp);
 			}
 			l /= c.TeamCars.Count;
 			
 			if (l < 0) l = 0;
 
-			Vector3 spline = Vector3.zero;
-			Vector3 splinenormal = Vector3.zero;
-			
 			c.SplinePosition = GetSpline().GetParameterFromLength(l);
 			c.transform.position = GetSpline().GetSplinePosition(c.SplinePosition) + (GetSpline().GetSplineNormal(c.SplinePosition)*4.5f*((i/2)+0.5f)*((i % 2 == 1)?1:-1));
 
@@ -410,14 +403,14 @@ public class RaceGame : MonoBehaviour
 				c.FinishTime = raceTime;
 				c.Placement = finishedCounter++;
 				
-				foreach (var ccc in c.TeamCars)
+				foreach (var car in c.TeamCars)
 				{
-					float sp = ccc.GetSplinePosition();
+					float sp = car.GetSplinePosition();
 					l += GetSpline().GetLengthFromParameter(sp);
 
-					bool teamOutro = ccc.Team.TeamCars.Count > 1;
-					ccc.Controller.SetMode(VehicleControls.Mode.Finished);						
-					ccc.DeactivateCar(teamOutro);
+					bool teamOutro = car.Team.TeamCars.Count > 1;
+					car.Controller.SetMode(VehicleControls.Mode.Finished);						
+					car.DeactivateCar(teamOutro);
 				}	
 				
 				// Score is 10000 minus the finish time, so an earlier finish ranks higher.
@@ -425,11 +418,11 @@ public class RaceGame : MonoBehaviour
 			}
 			if (!c.FinishedRace && !c.Disconnected)
 			{
-				cc++;
+				racingTeams++;
 			}
 		}
-		// cc counts the teams still racing.
-		if (cc <= 1)
+		// racingTeams counts the teams still racing.
+		if (racingTeams <= 1)
 		{
 			waitingForLastTime += Time.deltaTime;
 		}
@@ -582,30 +575,30 @@ public class RaceGame : MonoBehaviour
 		{
 			if (!raceStarted)
 			{
-				bool canstart = false;
+				bool startBlocked = false;
 				
 				if (!IsLocalGame())
 					waitingForStartTime += Time.deltaTime;
 				
-				// canstart is true while something blocks the start. The race starts once every
+				// startBlocked is true while something blocks the start. The race starts once every
 				// car has a controller and none is still in WaitReady. In a local game
 				// waitingForStartTime stays 0, so there is no timeout.
 				foreach (var p in cars)
 				{
 					if(p.Controller == null)
 					{
-						canstart = true;
+						startBlocked = true;
 						break;
 					}
 					
 					if((p.Controller.GetMode() == VehicleControls.Mode.WaitReady) && waitingForStartTime<8.0f)
 					{
-						canstart = true;
+						startBlocked = true;
 						break;
 					}
 				}
 			
-				if (!canstart)
+				if (!startBlocked)
 				{
 					raceStarted = true;
 					StartCoroutine(StartRace());
