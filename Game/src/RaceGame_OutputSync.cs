@@ -125,9 +125,9 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 		car.transform.position = pos + transform.position;
 		car.transform.rotation = rotation;
 		
-		RaceCarSync result = new RaceCarSync (car.gameObject, objectid, transform.position, allowedPositionBox);
+		RaceCarSync carSync = new RaceCarSync (car.gameObject, objectid, transform.position, allowedPositionBox);
 		
-		Client_ID2ObjectData.Add (objectid, result);
+		Client_ID2ObjectData.Add (objectid, carSync);
 	}
 	
 	[RPC]
@@ -136,24 +136,24 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 		if (Network.isServer) {
 			return;
 		}
-		SyncObjectBase result;
+		SyncObjectBase carSync;
 		// The car must already be registered by Client_AddRaceCar; an unknown id throws here.
-		result = Client_ID2ObjectData [objectid];
+		carSync = Client_ID2ObjectData [objectid];
 		// Drops buffered state from before the respawn, so interpolation doesn't slide the car
 		// back from its old place.
-		result.ClearPackets ();
+		carSync.ClearPackets ();
 		
-		var carpos = result.gameObject.transform;
+		var carTransform = carSync.gameObject.transform;
 		
-		carpos.position = pos + transform.position;
-		carpos.rotation = rotation;
+		carTransform.position = pos + transform.position;
+		carTransform.rotation = rotation;
 		
-		CarPhysics cp = result.gameObject.GetComponent<CarPhysics>();
+		CarPhysics cp = carSync.gameObject.GetComponent<CarPhysics>();
 		if(cp.Controller != null && cp.Controller.IsLocal()){
 			cp.Controller.SetDirectionControlAngle(rotation.eulerAngles.z);
 		}
 		
-		carpos.gameObject.SetActive(true);
+		carTransform.gameObject.SetActive(true);
 	}
 	
 	[RPC]
