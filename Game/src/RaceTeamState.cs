@@ -18,16 +18,16 @@ public class RaceTeamState : MonoBehaviour, IComparable
 	/// </summary>
 	public int CompareTo(object obj)
 	{
-		RaceTeamState raceTeamState = (RaceTeamState)obj;
-		bool finishedRace = this.FinishedRace;
-		bool finishedRace2 = raceTeamState.FinishedRace;
+		RaceTeamState other = (RaceTeamState)obj;
+		bool finished = this.FinishedRace;
+		bool otherFinished = other.FinishedRace;
 		int result;
-		if (finishedRace && finishedRace2)
-			result = (!(this.FinishTime < raceTeamState.FinishTime)) ? 1 : -1;
-		else if (finishedRace != finishedRace2)
-			result = ((!finishedRace) ? 1 : -1);
-		else if (this.Disconnected == raceTeamState.Disconnected)
-			result = ((!(this.SplinePosition <= raceTeamState.SplinePosition)) ? -1 : 1);
+		if (finished && otherFinished)
+			result = (!(this.FinishTime < other.FinishTime)) ? 1 : -1;
+		else if (finished != otherFinished)
+			result = ((!finished) ? 1 : -1);
+		else if (this.Disconnected == other.Disconnected)
+			result = ((!(this.SplinePosition <= other.SplinePosition)) ? -1 : 1);
 		else if (this.Disconnected)
 			result = 1;
 		else
