@@ -102,17 +102,17 @@ public class TouchField : MonoBehaviour
 
 	public Bounds GetCoveringBounds()
 	{
-		Bounds tmp = new Bounds();
+		Bounds bounds = new Bounds();
 
 		float fieldSize = GetFieldSize();
 		Vector3 center = GetFieldCenter();
 		
-		// Despite its name this is the full field size per axis; bounds span ±fieldSize around the
-		// centre, widened by 10%.
-		Vector3 halfsizevec = new Vector3(fieldSize, fieldSize, 0);
+		// This is the full field size per axis; bounds span ±fieldSize around the centre, widened
+		// by 10%.
+		Vector3 sizevec = new Vector3(fieldSize, fieldSize, 0);
 
-		Vector3 maxp = Camera.main.WorldToViewportPoint(center + halfsizevec*1.1f);
-		Vector3 minp = Camera.main.WorldToViewportPoint(center-halfsizevec*1.1f);
+		Vector3 maxp = Camera.main.WorldToViewportPoint(center + sizevec*1.1f);
+		Vector3 minp = Camera.main.WorldToViewportPoint(center-sizevec*1.1f);
 
 		// The result is in viewport coordinates; z is spread from -1 to +1 so depth never excludes
 		// anything.
@@ -121,19 +121,19 @@ public class TouchField : MonoBehaviour
 		minp.z = +1;
 
 
-		tmp.center = maxp;
-		tmp.Encapsulate (minp);
+		bounds.center = maxp;
+		bounds.Encapsulate (minp);
 
 
 
 
-		return tmp;
+		return bounds;
 	}
 
 
 	private Vector3 GetFieldCenter ()
 	{
-		float bs = GetBorderCenterDist();
+		float borderDist = GetBorderCenterDist();
 
 		Vector3 center = Camera.main.ViewportToWorldPoint(ViewportPos);
 
@@ -142,10 +142,10 @@ public class TouchField : MonoBehaviour
 			// Fields anchored at a viewport edge (0 or 1) are pushed inward by the border
 			// distance; other positions are left unchanged.
 			if( ViewportPos[i] == 0 )
-				center[i] += bs;
+				center[i] += borderDist;
 			else
 				if( ViewportPos[i] == 1)
-					center[i] -= bs;
+					center[i] -= borderDist;
 		}
 
 
@@ -231,9 +231,9 @@ public class TouchField : MonoBehaviour
 
 		// The finger reaches its end position after 0.9 s of the 1.4 s demo and rests there for
 		// the remaining 0.5 s.
-		float coloc = Mathf.Clamp01( t/(fingerDemoTime-0.5f));
+		float progress = Mathf.Clamp01( t/(fingerDemoTime-0.5f));
 
-		return startFingerDemoPos * (1.0f-coloc) + endFingerDemoPos * coloc;
+		return startFingerDemoPos * (1.0f-progress) + endFingerDemoPos * progress;
 	}
 
 	Vector3 demoFingerToWorldCoords( Vector2 s )
@@ -252,13 +252,13 @@ public class TouchField : MonoBehaviour
 
 	Vector2 ToStickCoords( Vector2 sp)
 	{
-		Vector2 B = Camera.main.ScreenToWorldPoint(sp);
+		Vector2 pos = Camera.main.ScreenToWorldPoint(sp);
 
-		B -= (Vector2) GetFieldCenter ();
+		pos -= (Vector2) GetFieldCenter ();
 
-		B /= GetFieldSize();
+		pos /= GetFieldSize();
 
-		return B;
+		return pos;
 	}
 
 	public FieldMode GetMode()
@@ -381,9 +381,9 @@ public class TouchField : MonoBehaviour
 		{
 			TouchPhase tph = touch.phase;
 			
-			Vector2 b;
+			Vector2 stickPos;
 			
-			b = ToStickCoords( touch.position);
+			stickPos = ToStickCoords( touch.position);
 
 			if( tph == TouchPhase.Began)
 			{
@@ -391,16 +391,16 @@ public class TouchField : MonoBehaviour
 				lastfingerHitInvertBox = HitInvertBox(touch.position, touch.fingerId);
 				// A touch is taken by this field only when it starts inside the square of stick
 				// coordinates [-1,1].
-				if (Mathf.Max (Mathf.Abs (b.x), Mathf.Abs (b.y)) < 1)
+				if (Mathf.Max (Mathf.Abs (stickPos.x), Mathf.Abs (stickPos.y)) < 1)
 				{
 					currentControlFingerID = touch.fingerId;
 					
 					
-					startTouchPos = b;
+					startTouchPos = stickPos;
 
 					startTouchInsideBallShotArea = startTouchPos.magnitude < ShotAreaRadius;
 					
-					currentControlPos = b;
+					currentControlPos = stickPos;
 					currentAim = Vector3.zero;
 
 
@@ -415,7 +415,7 @@ public class TouchField : MonoBehaviour
 			{
 				if (tph == TouchPhase.Moved || tph == TouchPhase.Stationary) 
 				{
-					currentControlPos = b;
+					currentControlPos = stickPos;
 					
 					currentControlPos.x = Mathf.Clamp( currentControlPos.x, -1, 1 );
 					currentControlPos.y = Mathf.Clamp( currentControlPos.y, -1, 1 );
@@ -436,7 +436,7 @@ public class TouchField : MonoBehaviour
 					
 					
 					
-					if (Mathf.Max (Mathf.Abs (b.x), Mathf.Abs (b.y)) < 1)
+					if (Mathf.Max (Mathf.Abs (stickPos.x), Mathf.Abs (stickPos.y)) < 1)
 					{
 						outOfArea = false;
 					}
@@ -577,14 +577,10 @@ public class TouchField : MonoBehaviour
 
 		Vector3 ctrcenter = GetFieldCenter();
 
-		float controlSize = GetFieldSize();
-
-		float sidebuttonsize = GetFieldSize()/10;
+		float backgroundScale = GetFieldSize()/10;
 
 		background.transform.position = ctrcenter;
-		background.transform.localScale = new UnityEngine.Vector3(sidebuttonsize*0.95f, sidebuttonsize*0.95f, sidebuttonsize);
-
-		float radang = Camera.main.transform.rotation.eulerAngles.z;
+		background.transform.localScale = new UnityEngine.Vector3(backgroundScale*0.95f, backgroundScale*0.95f, backgroundScale);
 
 		background.transform.localRotation = Quaternion.EulerAngles(0,0,ControlRotation * Mathf.Deg2Rad);
 	}
