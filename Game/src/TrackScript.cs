@@ -27,9 +27,6 @@ public class TrackScript : MonoBehaviour
 			
 		foreach (var c in childs)
 		{
-			var tp = c.PhysicsBody;
-			var fixtures = tp.FixtureList;
-
 			// Every physics body under the track reports its contacts here.
 			c.PhysicsBody.OnCollision += OnCollisionEvent;
 		}
