@@ -165,13 +165,13 @@ public class TrackSpline : MonoBehaviour
 		return bestt;
 	}
 	
-	 private Vector3 GetWorldPoint(float st) {
+	 private Vector3 GetLocalPoint(float st) {
 		return rspline.spline.GetPoint(st);
 	}
 	
 	 private float SquaredDist2(Vector3 p, float t)
 	{
-		var d = GetWorldPoint(t);
+		var d = GetLocalPoint(t);
 		
 		float dx = p.x - d.x;
 		float dy = p.y - d.y;
