@@ -188,39 +188,39 @@ public class TrackSpline : MonoBehaviour
 	public float GetNextCloseSplineParameter(Vector3 p, float t0)
 	{
 		p -= transform.position;
-		float initd = 0.001f;
-		float initt = SquaredDist2(p, t0);
+		float step = 0.001f;
+		float dist = SquaredDist2(p, t0);
 		
-		float nexti = t0 + initd;
-		float nextt = SquaredDist2(p, nexti);
+		float nextParam = t0 + step;
+		float nextDist = SquaredDist2(p, nextParam);
 		
-		float previ = t0 - initd;
-		float prevt = SquaredDist2(p, previ);
+		float prevParam = t0 - step;
+		float prevDist = SquaredDist2(p, prevParam);
 		
-		if (initt <= Mathf.Min(nextt, prevt))
+		if (dist <= Mathf.Min(nextDist, prevDist))
 		{
 			return t0;
 		}
 		
-		if (nextt > prevt)
+		if (nextDist > prevDist)
 		{
-			initd *= -1f; //i want to iterate backwards
-			initt = prevt;
-			t0 = previ;
+			step *= -1f; //i want to iterate backwards
+			dist = prevDist;
+			t0 = prevParam;
 		} else
 		{
-			initt = nextt; //i want to add the initd forwards
-			t0 = nexti;
+			dist = nextDist; //i want to add the step forwards
+			t0 = nextParam;
 		}
 		
-		float newi = t0 + initd;
-		float newt = SquaredDist2(p, newi);
-		while (newt < initt)
+		float newParam = t0 + step;
+		float newDist = SquaredDist2(p, newParam);
+		while (newDist < dist)
 		{
-			t0 = newi;
-			initt = newt;
-			newi = t0 + initd;
-			newt = SquaredDist2(p, newi);
+			t0 = newParam;
+			dist = newDist;
+			newParam = t0 + step;
+			newDist = SquaredDist2(p, newParam);
 		}
 				
 		return t0;
