@@ -42,13 +42,11 @@ public class TwoPlayerFunCamera : Singleton<TwoPlayerFunCamera> {
 		{
 
 
-			float width = Screen.width;
 
 
 
 			{
 
-				float height = Screen.height;
 
 				newOrthoGraphicSize = GetComponent<Camera>().orthographicSize;
 				newCamCenter = transform.position;
@@ -213,24 +211,24 @@ public void AddVisibleObject( Transform t )
 				tvec.y /= newHeight;
 				tvec.z = 0;
 
-				float dit = tvec.magnitude;
+				float dist = tvec.magnitude;
 
 				// too near, skip
 
-				if(dit <= 0.1)
+				if(dist <= 0.1)
 					continue;
 
 				ray.direction = tvec;
 
-				float tmp=0;
+				float hitDist=0;
 
-				// If a touch field lies between the view centre and an object, zoom out by dit/tmp
+				// If a touch field lies between the view centre and an object, zoom out by dist/hitDist
 				// so the object clears it.
-				if( bounds.IntersectRay(ray, out tmp) )
-					if( tmp < dit)
+				if( bounds.IntersectRay(ray, out hitDist) )
+					if( hitDist < dist)
 					{
 						// cheap calc
-						factor = Mathf.Max( factor, dit/(tmp) );
+						factor = Mathf.Max( factor, dist/(hitDist) );
 					}
 				
 				}
