@@ -54,7 +54,7 @@ public struct Vector2i
         return (c2.x == x && c2.y == y);
     }
     public override int GetHashCode() {
-        return (x << 8) | ((int)y);
+        return (x << 8) | y;
     }
 
     /// <summary>
