@@ -191,8 +191,8 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 		Client_ID2ObjectData.Add (objectid, new GameObjectSync (marker, objectid, transform.position, allowedPositionBox));
 		
 		RaceGameTeamPositionMarker posmarker = marker.GetComponent<RaceGameTeamPositionMarker>();
-		var color1 = NetworkUtils.ToColor (color);
-		posmarker.TeamColor = color1;
+		var teamColor = NetworkUtils.ToColor (color);
+		posmarker.TeamColor = teamColor;
 		if(Singleton<TwoPlayerFunCamera>.IsThereInstance()){
 			Singleton<TwoPlayerFunCamera>.Instance.AddVisibleObject(posmarker.transform);
 		}
