@@ -23,10 +23,10 @@ public class ControlStick : MonoBehaviour
 	
 	private void Start()
 	{
-		stickBack = (GameObject)Instantiate(StickBackgroundPrefab);
+		stickBack = Instantiate(StickBackgroundPrefab);
 		stickBack.transform.parent = transform;
 		
-		stick = (GameObject)Instantiate(StickPrefab);
+		stick = Instantiate(StickPrefab);
 		stick.transform.parent = transform;
 		
 		var spline = stick.GetComponent<RageSpline>();

@@ -219,13 +219,13 @@ public class RaceGame : MonoBehaviour
 				
 				if (forceTeams)
 				{
-					var positionMarker = (GameObject.Instantiate(Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_PositionMarker) as GameObject).GetComponent<RaceGameTeamPositionMarker>();
+					var positionMarker = GameObject.Instantiate(Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_PositionMarker).GetComponent<RaceGameTeamPositionMarker>();
 					positionMarker.TeamColor = GetPlayerColor(teamId);
 					positionMarker.transform.parent = teamObject.transform;
 					positionMarker.transform.localPosition = Vector3.zero;
 				}
 			}
-			var go = GameObject.Instantiate(ControlPrefab) as GameObject;
+			var go = GameObject.Instantiate(ControlPrefab);
 			var vc = go.GetComponent<VehicleControls>();
 			
 			vc.InputColor = GetPlayerColor(teamId);
@@ -254,7 +254,7 @@ public class RaceGame : MonoBehaviour
 					cb.transform.rotation = Quaternion.EulerRotation(0,0,Mathf.PI);
 			}
 			
-			var carObject = GameObject.Instantiate(RaceCarPrefab) as GameObject;
+			var carObject = GameObject.Instantiate(RaceCarPrefab);
 			var carPhysics = carObject.GetComponent<CarPhysics>();
 			
 			carPhysics.transform.parent = gameObject.transform;

@@ -43,7 +43,7 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 		}
 		
 		//spawn local object
-		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_Controls)as GameObject;
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_Controls);
 		VehicleControls controls = go.GetComponent<VehicleControls> ();
 		
 		ColliderButton colliderButton = controls.GetComponent<ColliderButton> ();
@@ -110,7 +110,7 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 			return;
 		}
 		
-		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_Car)as GameObject;
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_Car);
 		CarPhysics car = go.GetComponent<CarPhysics> ();
 		car.MainColor = NetworkUtils.ToColor (color1);
 		if (showteamcolor) {
@@ -186,7 +186,7 @@ public class RaceGame_OutputSync : A42Game_OuputSync
 			return;
 		}
 		
-		var marker = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_PositionMarker, pos + transform.position, Quaternion.identity) as GameObject;
+		var marker = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.RaceGamePrefab_PositionMarker, pos + transform.position, Quaternion.identity);
 		
 		Client_ID2ObjectData.Add (objectid, new GameObjectSync (marker, objectid, transform.position, allowedPositionBox));
 		

@@ -310,7 +310,7 @@ public class TankFightGame : MonoBehaviour
 
         for (int i = 0; i < playercount; ++i)
         {
-            GameObject control = (GameObject)Instantiate(ControlPrefab);
+            GameObject control = Instantiate(ControlPrefab);
             VehicleControls ct = control.GetComponent<VehicleControls>();
             TankFight_InputSync sync = TankFight_InputSync.Create(NetworkViewID.unassigned, false, ct, this);
 
@@ -343,7 +343,7 @@ public class TankFightGame : MonoBehaviour
                 }
             }
 
-            TankPhysics t = ((GameObject)Instantiate(TankPrefab)).GetComponent<TankPhysics>();
+            TankPhysics t = Instantiate(TankPrefab).GetComponent<TankPhysics>();
             t.SetGame(this);
 
             //Modifying the controls of the tank

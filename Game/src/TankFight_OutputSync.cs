@@ -42,7 +42,7 @@ public class TankFight_OutputSync : A42Game_OuputSync {
 		if (info.sender != Network.connections [0])		
 			return;			
 
-		GameObject go = (GameObject)GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Control);
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Control);
 		VehicleControls controls = go.GetComponent<VehicleControls> ();		
 		ColliderButton cb = controls.GetComponent<ColliderButton> ();
 		// positionid picks a screen corner: positionid / 2 selects left or right, the parity
@@ -107,7 +107,7 @@ public class TankFight_OutputSync : A42Game_OuputSync {
 		if (Network.isServer == true)
 			return;			
 
-		GameObject go = (GameObject)GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Tank);
+		GameObject go = GameObject.Instantiate (Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Tank);
 
 		TankPhysics tf =  go.GetComponent<TankPhysics>();
 
@@ -130,7 +130,7 @@ public class TankFight_OutputSync : A42Game_OuputSync {
 		if (Network.isServer == true)
 			return;			
 		
-		GameObject go = (GameObject)GameObject.Instantiate(Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Shell, pos + transform.position, Quaternion.identity);
+		GameObject go = GameObject.Instantiate(Singleton<GARTANEX_GameCreator>.Instance.TankFightPrefab_Shell, pos + transform.position, Quaternion.identity);
 				
 		go.SetActive (false);
 		Client_ID2ObjectData.Add (objectid, new GameObjectSync(go, objectid, transform.position, allowedPositionBox));

@@ -227,7 +227,7 @@ public class TankPhysics : MonoBehaviour
         if (ControllerInput.GetClickedFire() && ready2Fire >= 1.0f && game.IsGameRunning())
         {
             ///Create the rigidbody of the shell
-            GameObject shell = (GameObject)Instantiate(Shell, ShellStart.position, Quaternion.identity);
+            GameObject shell = Instantiate(Shell, ShellStart.position, Quaternion.identity);
             shell.transform.parent = game.transform;
             shell.transform.position = ShellStart.position;
 
