@@ -119,7 +119,7 @@ public class TankFightGame : MonoBehaviour
                 continue;
             }
 
-            if (shell.GetLifeTime() > 10f)
+            if (shell.GetLifeTime() > TankShell.MaxLifeTime)
             {
                 continue;
             }
