@@ -212,17 +212,17 @@ public class GARTANEX_GameCreator : Singleton<GARTANEX_GameCreator> {
         // mode uses the 4-player scale unrotated.
         GameObject go = CreateSoccerField((!versus ? 4 : 2), Vector3.zero, biggoals, !versus ? 0 : 90);
 
-        SoccerGame tg = go.AddComponent<SoccerGame>();
-        tg.StickyBallMode = ballcontrolmode;
+        SoccerGame sg = go.AddComponent<SoccerGame>();
+        sg.StickyBallMode = ballcontrolmode;
         //parameters
         Singleton<TwoPlayerFunCamera>.Instance.ExtraBorderDist.x = 0.2f;
         Singleton<TwoPlayerFunCamera>.Instance.ExtraBorderDist.y = 0.3f;
-        tg.SoccerPlayerPrefab = SoccerGamePrefab_Player;
-        tg.ControlPrefab = SoccerGamePrefab_Control;
-        tg.PlayerMode = versus ? TwoPlayerFunSettings.PlayerFunMode.One : mode;
-        tg.PointsLimit = 5;
+        sg.SoccerPlayerPrefab = SoccerGamePrefab_Player;
+        sg.ControlPrefab = SoccerGamePrefab_Control;
+        sg.PlayerMode = versus ? TwoPlayerFunSettings.PlayerFunMode.One : mode;
+        sg.PointsLimit = 5;
 		trackgamesetup = "Ballcontrol:"+ballcontrolmode;
-        tg.LocalStart();
+        sg.LocalStart();
     }
 
     public void CreateLocalRaceGame(TwoPlayerFunSettings.PlayerFunMode mode, int trackid, float speedvalue, float gripvalue)
